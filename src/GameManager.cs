@@ -218,6 +218,9 @@ public class GameManager : MonoBehaviour
 		if (OnLevelComplete != null)
 			OnLevelComplete();
 		
+		if(TelemetryManager.Instance)
+			TelemetryManager.Instance.Add(new SessionData(Application.loadedLevelName, m_levelTime, SessionData.Outcome.Sucess));
+		
 		SocialManager.Instance.LevelEnded();
 	}
 	
@@ -253,12 +256,20 @@ public class GameManager : MonoBehaviour
 		
 		guiCamera.enabled = false;
 		
+		if(TelemetryManager.Instance)
+			TelemetryManager.Instance.Add(new SessionData(Application.loadedLevelName, m_levelTime, description));
+		
 		SocialManager.Instance.LevelEnded();
 	}
 	
 	public void LoadNextLevel()
 	{
 		SocialManager.Instance.CloseUI();
+		
+		// An unfinished level left by a restart, next or menu is logged as a retry or exit; a
+		// finished one was logged when it ended.
+		if(TelemetryManager.Instance && !m_finished)
+			TelemetryManager.Instance.Add(new SessionData(Application.loadedLevelName, m_levelTime, SessionData.Outcome.Exit));
 		
 		PlayerPrefs.SetInt("levelFailedCount", 0);
 		
@@ -275,6 +286,9 @@ public class GameManager : MonoBehaviour
 	public void RestartLevel()
 	{
 		SocialManager.Instance.CloseUI();
+		
+		if(TelemetryManager.Instance && !m_finished)
+			TelemetryManager.Instance.Add(new SessionData(Application.loadedLevelName, m_levelTime, SessionData.Outcome.Retry));
 		
 		SoundManager.Instance.StopSting(null);
 		
@@ -293,6 +307,9 @@ public class GameManager : MonoBehaviour
 	{
 		SocialManager.Instance.CloseUI();
 		
+		if(TelemetryManager.Instance && !m_finished)
+			TelemetryManager.Instance.Add(new SessionData(Application.loadedLevelName, m_levelTime, SessionData.Outcome.Exit));
+		
 		PlayerPrefs.SetString("lastLevel", Application.loadedLevelName);
 		PlayerPrefs.SetInt("levelFailedCount", 0);
 
@@ -305,6 +322,9 @@ public class GameManager : MonoBehaviour
 	public void LoadChapterMenu()
 	{
 		SocialManager.Instance.CloseUI();
+		
+		if(TelemetryManager.Instance && !m_finished)
+			TelemetryManager.Instance.Add(new SessionData(Application.loadedLevelName, m_levelTime, SessionData.Outcome.Exit));
 		
 		// Empty names make the reloaded title scene see no last level or chapter.
 		PlayerPrefs.SetString("lastLevel", "");

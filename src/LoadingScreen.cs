@@ -20,8 +20,8 @@ public class LoadingScreen : CameraViewport
 	public float fadeInTime = 0.5f;
 	public float minLoadTime = 0.5f;
 	public MeshRenderer hintImage;
-	public EZMultiText hintLine1;
-	public EZMultiText hintLine2;
+	public MultiText hintLine1;
+	public MultiText hintLine2;
 	public GameObject loadingText;
 	public GameObject continueText;
 	public UIGlowingPaw glowingPaw;

@@ -11,7 +11,7 @@ public class UILevelRating : MonoBehaviour
 	public float initialWaitTime = 1.5f;
 	public float timeBetweenStars = 0.5f;
 	
-	public EZMultiText levelTimeText;
+	public MultiText levelTimeText;
 	
 	public GameObject leaderboardButton;
 	

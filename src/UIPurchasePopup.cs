@@ -18,8 +18,8 @@ public class UIPurchasePopup : UIPopup
 	public Collider cancelButton;
 	public LayerMask layerMask;
 	
-	public EZMultiText multiline1;
-	public EZMultiText multiline2;
+	public MultiText multiline1;
+	public MultiText multiline2;
 	public Renderer image;
 	
 	public Lines[] lines;

@@ -1,0 +1,159 @@
+// Stand-in for the Unity engine's legacy animation (Animation, AnimationState, AnimationClip,
+// AnimationEvent): a plain replacement written for this project. Clips animate nothing (the art is
+// absent); each has a length, and its events call methods by name on the object when play passes
+// their time, so the scripts' animation-driven flow runs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum WrapMode
+	{
+		Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8
+	}
+
+	public sealed class AnimationEvent
+	{
+		public string functionName;
+		public float time;
+	}
+
+	public sealed class AnimationClip : Object
+	{
+		public float length = 1;
+		public WrapMode wrapMode;
+		internal readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
+
+		public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }
+	}
+
+	[Serializable]
+	public sealed class AnimationState
+	{
+		internal AnimationClip m_clip;
+		public bool enabled;
+		public float time;
+		public float speed = 1;
+		public float weight;
+		public WrapMode wrapMode;
+
+		public AnimationClip clip { get { return m_clip; } }
+		public string name { get { return m_clip.name; } }
+		public float length { get { return m_clip.length; } }
+	}
+
+	public sealed class Animation : Behaviour, IEnumerable
+	{
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public WrapMode wrapMode;
+		List<AnimationState> m_states = new List<AnimationState>();
+		List<string> m_queue = new List<string>();
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			clip.name = newName;
+			m_states.Add(new AnimationState { m_clip = clip, wrapMode = clip.wrapMode });
+			if (this.clip == null) this.clip = clip;
+		}
+
+		public AnimationState this[string name]
+		{
+			get { return m_states.Find(s => s.name == name); }
+		}
+
+		public IEnumerator GetEnumerator() { return m_states.ToArray().GetEnumerator(); }
+
+		public bool isPlaying { get { return m_states.Exists(s => s.enabled); } }
+
+		public bool IsPlaying(string name)
+		{
+			AnimationState s = this[name];
+			return s != null && s.enabled;
+		}
+
+		public bool Play() { return clip != null && Play(clip.name); }
+
+		/// <summary>Plays the clip from its start and stops the others.</summary>
+		public bool Play(string animation)
+		{
+			AnimationState state = this[animation];
+			if (state == null) return false;
+			foreach (AnimationState s in m_states) s.enabled = false;
+			m_queue.Clear();
+			state.enabled = true;
+			state.time = 0;
+			state.weight = 1;
+			return true;
+		}
+
+		public void CrossFade(string animation) { Play(animation); }
+
+		public void CrossFade(string animation, float fadeLength) { Play(animation); }
+
+		/// <summary>Plays the clip once the ones playing now have ended.</summary>
+		public AnimationState PlayQueued(string animation)
+		{
+			AnimationState state = this[animation];
+			if (state == null) return null;
+			if (isPlaying) m_queue.Add(animation);
+			else Play(animation);
+			return state;
+		}
+
+		public void Stop()
+		{
+			foreach (AnimationState s in m_states)
+			{
+				s.enabled = false;
+				s.time = 0;
+			}
+			m_queue.Clear();
+		}
+
+		public void Stop(string name)
+		{
+			AnimationState s = this[name];
+			if (s == null) return;
+			s.enabled = false;
+			s.time = 0;
+		}
+
+		public void Rewind()
+		{
+			foreach (AnimationState s in m_states) s.time = 0;
+		}
+
+		internal void Tick(float dt)
+		{
+			foreach (AnimationState s in m_states.ToArray())
+			{
+				if (!s.enabled) continue;
+				float before = s.time;
+				s.time += dt * s.speed;
+				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
+				bool loops = mode == WrapMode.Loop || mode == WrapMode.PingPong;
+				foreach (AnimationEvent e in s.m_clip.m_events)
+					if (before < e.time && s.time >= e.time || (before == 0 && e.time == 0 && s.time > 0))
+						gameObject.SendMessage(e.functionName);
+				if (s.time < s.length) continue;
+				if (loops)
+					s.time = s.length > 0 ? s.time % s.length : 0;
+				else if (mode != WrapMode.ClampForever)
+				{
+					s.enabled = false;
+					s.time = 0;
+					if (m_queue.Count > 0 && !isPlaying)
+					{
+						string next = m_queue[0];
+						m_queue.RemoveAt(0);
+						AnimationState queued = this[next];
+						queued.enabled = true;
+						queued.time = 0;
+					}
+				}
+			}
+		}
+	}
+}
