@@ -19,13 +19,84 @@ namespace UnityEngine
 		public float time;
 	}
 
+	public struct Keyframe
+	{
+		public float time;
+		public float value;
+
+		public Keyframe(float time, float value)
+		{
+			this.time = time;
+			this.value = value;
+		}
+	}
+
+	/// <summary>A curve through its keys, straight between them.</summary>
+	public sealed class AnimationCurve
+	{
+		public Keyframe[] keys;
+
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+		}
+
+		public float Evaluate(float time)
+		{
+			if (time <= keys[0].time) return keys[0].value;
+			for (int i = 1; i < keys.Length; i++)
+				if (time < keys[i].time)
+					return Mathf.Lerp(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
+			return keys[keys.Length - 1].value;
+		}
+	}
+
 	public sealed class AnimationClip : Object
 	{
+		internal class Curve
+		{
+			public string path;
+			public string property;
+			public AnimationCurve curve;
+		}
+
 		public float length = 1;
 		public WrapMode wrapMode;
 		internal readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
+		internal readonly List<Curve> m_curves = new List<Curve>();
 
 		public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }
+
+		/// <summary>Animates a Transform's localPosition or localScale component ("localScale.x")
+		/// on the object at relativePath ("" for the animated object itself).</summary>
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+		{
+			m_curves.Add(new Curve { path = relativePath, property = propertyName, curve = curve });
+		}
+
+		internal void Sample(Transform root, float time)
+		{
+			foreach (Curve c in m_curves)
+			{
+				Transform target = root;
+				foreach (string part in c.path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+					target = target == null ? null : target.Find(part);
+				if (target == null) continue;
+				bool scale = c.property.StartsWith("localScale");
+				Vector3 v = scale ? target.localScale : target.localPosition;
+				float value = c.curve.Evaluate(time);
+				switch (c.property[c.property.Length - 1])
+				{
+					case 'x': v.x = value; break;
+					case 'y': v.y = value; break;
+					default: v.z = value; break;
+				}
+				if (scale) target.localScale = v;
+				else target.localPosition = v;
+			}
+		}
 	}
 
 	[Serializable]
@@ -79,7 +150,7 @@ namespace UnityEngine
 		public bool Play(string animation)
 		{
 			AnimationState state = this[animation];
-			if (state == null) return false;
+			if (state == null || !gameObject.active) return false;
 			foreach (AnimationState s in m_states) s.enabled = false;
 			m_queue.Clear();
 			state.enabled = true;
@@ -137,6 +208,7 @@ namespace UnityEngine
 				foreach (AnimationEvent e in s.m_clip.m_events)
 					if (before < e.time && s.time >= e.time || (before == 0 && e.time == 0 && s.time > 0))
 						gameObject.SendMessage(e.functionName);
+				s.m_clip.Sample(transform, Mathf.Min(s.time, s.length));
 				if (s.time < s.length) continue;
 				if (loops)
 					s.time = s.length > 0 ? s.time % s.length : 0;

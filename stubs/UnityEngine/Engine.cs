@@ -149,6 +149,7 @@ namespace UnityEngine
 			s_scenes.Clear();
 			s_levelToLoad = null;
 			Time.Reset();
+			Random.seed = 1;
 			Input.Reset();
 			Physics.Reset();
 			Application.m_loadedLevelName = "";
