@@ -116,17 +116,26 @@ namespace UnityEngine
 
 	public sealed class Animation : Behaviour, IEnumerable
 	{
-		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 		List<AnimationState> m_states = new List<AnimationState>();
 		List<string> m_queue = new List<string>();
+		AnimationClip m_clip, m_setClip;
+		[NonSerialized] bool m_autoPlayed;
+
+		/// <summary>The default clip. Set, it plays by itself when the object first runs, if
+		/// playAutomatically; the first clip added stands in for Play() when none was set.</summary>
+		public AnimationClip clip
+		{
+			get { return m_clip; }
+			set { m_clip = m_setClip = value; }
+		}
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			clip.name = newName;
 			m_states.Add(new AnimationState { m_clip = clip, wrapMode = clip.wrapMode });
-			if (this.clip == null) this.clip = clip;
+			if (m_clip == null) m_clip = clip;
 		}
 
 		public AnimationState this[string name]
@@ -198,6 +207,11 @@ namespace UnityEngine
 
 		internal void Tick(float dt)
 		{
+			if (!m_autoPlayed)
+			{
+				m_autoPlayed = true;
+				if (playAutomatically && m_setClip != null && !isPlaying) Play(m_setClip.name);
+			}
 			foreach (AnimationState s in m_states.ToArray())
 			{
 				if (!s.enabled) continue;

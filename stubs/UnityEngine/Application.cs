@@ -19,11 +19,14 @@ namespace UnityEngine
 		Error, Assert, Warning, Log, Exception
 	}
 
+	/// <summary>An asynchronous scene load; it takes LoadTime seconds of real time.</summary>
 	public class AsyncOperation : YieldInstruction
 	{
+		internal const float LoadTime = 1;
 		public bool isDone { get { return Application.loadedLevelName == m_level; } }
-		public float progress { get { return isDone ? 1 : 0; } }
+		public float progress { get { return isDone ? 1 : Mathf.Clamp01((Time.realtimeSinceStartup - m_start) / LoadTime); } }
 		internal string m_level;
+		internal float m_start;
 	}
 
 	public static class Application
@@ -44,8 +47,9 @@ namespace UnityEngine
 
 		public static AsyncOperation LoadLevelAsync(string levelName)
 		{
-			Engine.RequestLoad(levelName);
-			return new AsyncOperation { m_level = levelName };
+			AsyncOperation operation = new AsyncOperation { m_level = levelName, m_start = Time.realtimeSinceStartup };
+			Engine.RequestLoadAsync(operation);
+			return operation;
 		}
 
 		public static void RegisterLogCallback(LogCallback handler)

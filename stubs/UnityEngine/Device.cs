@@ -17,7 +17,7 @@ namespace UnityEngine
 {
 	public sealed class WWW
 	{
-		static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		static HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task m_request;
 		string m_error;
 		string m_text = "";
@@ -47,6 +47,13 @@ namespace UnityEngine
 			{
 				m_error = e.Message;
 			}
+		}
+
+		/// <summary>Host hook: later requests go through this proxy instead of the http_proxy
+		/// setting read when the process started (null goes back to that setting).</summary>
+		public static IWebProxy proxy
+		{
+			set { s_client = new HttpClient(new HttpClientHandler { Proxy = value }) { Timeout = TimeSpan.FromSeconds(30) }; }
 		}
 
 		public string url { get; private set; }

@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine's player loop: a plain replacement written for this project. The
 // host program (example/, tests/) registers scene builders and calls Frame; time is simulated, so
 // runs repeat exactly. The message order follows the engine's: Awake/OnEnable on creation or
-// activation, Start before the first update, FixedUpdate with physics, Update, coroutines and
-// Invoke, animation, LateUpdate, OnRenderObject, OnGUI, then destruction and scene loading.
+// activation, Start before the first update, FixedUpdate with physics, OnMouseDown, Update,
+// coroutines and Invoke, animation, LateUpdate, OnRenderObject, OnGUI, then destruction and scene
+// loading.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,6 +31,7 @@ namespace UnityEngine
 		static int s_building;
 		static int s_assets;
 		static string s_levelToLoad;
+		static AsyncOperation s_asyncLoad;
 
 		internal static bool BuildingAssets { get { return s_assets > 0; } }
 
@@ -97,6 +99,7 @@ namespace UnityEngine
 			}
 			Time.m_deltaTime = Time.m_frameDeltaTime;
 			RunStarts();
+			SendMouseDown();
 			Broadcast("Update");
 			RunInvokes();
 			foreach (Coroutine co in s_coroutines.ToArray())
@@ -116,6 +119,11 @@ namespace UnityEngine
 			Broadcast("OnGUI");
 			Input.EndFrame();
 			ProcessDestroys();
+			if (s_levelToLoad == null && s_asyncLoad != null && s_asyncLoad.progress >= 1)
+			{
+				s_levelToLoad = s_asyncLoad.m_level;
+				s_asyncLoad = null;
+			}
 			if (s_levelToLoad != null) LoadNow();
 		}
 
@@ -148,6 +156,7 @@ namespace UnityEngine
 			s_destroyQueue.Clear();
 			s_scenes.Clear();
 			s_levelToLoad = null;
+			s_asyncLoad = null;
 			Time.Reset();
 			Random.seed = 1;
 			Input.Reset();
@@ -177,6 +186,33 @@ namespace UnityEngine
 				return;
 			}
 			s_levelToLoad = name;
+		}
+
+		/// <summary>An asynchronous load runs while the current scene goes on, and ends the scene
+		/// once it is done (AsyncOperation.LoadTime of real time).</summary>
+		internal static void RequestLoadAsync(AsyncOperation operation)
+		{
+			if (!s_scenes.ContainsKey(operation.m_level)) RequestLoad(operation.m_level);
+			else s_asyncLoad = operation;
+		}
+
+		/// <summary>A press sends OnMouseDown to the collider under the mouse, as the front-most
+		/// camera that draws its layer sees it.</summary>
+		static void SendMouseDown()
+		{
+			if (!Input.GetMouseButtonDown(0)) return;
+			List<Camera> cameras = new List<Camera>(Camera.allCameras);
+			cameras.Sort((a, b) => b.depth.CompareTo(a.depth));
+			foreach (Camera cam in cameras)
+			{
+				RaycastHit hit;
+				if (!cam.pixelRect.Contains(Input.mousePosition)) continue;
+				if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, cam.farClipPlane, cam.cullingMask))
+				{
+					SendToObject(hit.collider.gameObject, "OnMouseDown", null);
+					return;
+				}
+			}
 		}
 
 		static void LoadNow()

@@ -103,7 +103,16 @@ namespace UnityEngine
 		/// <summary>The labels and button captions drawn in the last frame.</summary>
 		public static string[] shown { get { return s_shown.ToArray(); } }
 
-		internal static void BeginFrame() { s_shown.Clear(); }
+		static readonly Dictionary<string, Rect> s_buttons = new Dictionary<string, Rect>();
+
+		/// <summary>Host: where the button with this caption was drawn in the last frame.</summary>
+		public static bool FindButton(string text, out Rect position) { return s_buttons.TryGetValue(text, out position); }
+
+		internal static void BeginFrame()
+		{
+			s_shown.Clear();
+			s_buttons.Clear();
+		}
 
 		public static void Label(Rect position, string text) { s_shown.Add(text); }
 
@@ -116,6 +125,7 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text)
 		{
 			s_shown.Add("[" + text + "]");
+			s_buttons[text] = position;
 			Vector3 m = Input.mousePosition;
 			return Input.GetMouseButtonDown(0) && position.Contains(new Vector2(m.x, Screen.height - m.y));
 		}
