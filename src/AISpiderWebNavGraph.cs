@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Records the spider webs spun during the level as links between the orbit targets they join.
+/// Records the spider webs spun during the level as links between the orbit targets they join, so
+/// a spider can walk a web that is already there.
 /// </summary>
 public class AISpiderWebNavGraph : MonoBehaviour
 {
@@ -24,6 +25,21 @@ public class AISpiderWebNavGraph : MonoBehaviour
 		link.start = start;
 		link.end = end;
 		m_links.Add(link);
+	}
+
+	/// <summary>
+	/// An unbroken web joining the two targets, spun either way, or null.
+	/// </summary>
+	public SpiderWeb FindSpiderWeb(OrbitTarget a, OrbitTarget b)
+	{
+		foreach (SpiderWebLink link in m_links)
+		{
+			if (link.spiderWeb && link.spiderWeb.Active && ((link.start == a && link.end == b) || (link.start == b && link.end == a)))
+			{
+				return link.spiderWeb;
+			}
+		}
+		return null;
 	}
 
 	private void Awake()

@@ -371,6 +371,8 @@ public class GameManager : MonoBehaviour
 			}
 			
 			ShipFollowCamera.Instance.camera.enabled = true;
+			// Start locked input while the loading screen was up; no cutscene is left to release it.
+			GameInputManager.Instance.InputLocked = false;
 			
 			EnableGUI();
 		}

@@ -5,6 +5,7 @@ public class OrbSpider : Actor
 	public SpiderWeb spiderWebPrefab;
 	public Transform modelTransform;
 	public GameObject orbitRing;
+	public OrbitTarget[] route;		// Orbit targets it travels to in turn, along a web it finds or spins
 
 	public enum State
 	{
@@ -32,6 +33,7 @@ public class OrbSpider : Actor
 
 	private State m_state = State.OnOrbitTarget;
 	private float m_stateTimer = 0f;
+	private int m_routeIndex;
 
 	private OrbitTarget m_orbitTarget;
 	private OrbitTarget m_nextOrbitTarget;
@@ -333,7 +335,7 @@ public class OrbSpider : Actor
 
 	private void UpdateFallingToOrbitTarget()
 	{
-		if ( MoveToPosition(m_orbitTarget.transform.position, 0.1f, moveSpeedMax, false) )
+		if ( MoveToPosition(m_orbitTarget.transform.position, 0.1f, fallSpeedMax, false) )
 		{
 			SetState(State.OnOrbitTarget);
 		}
@@ -348,6 +350,16 @@ public class OrbSpider : Actor
 	{
 		m_rigidbody.velocity = Vector3.zero;
 		m_rigidbody.angularVelocity = Vector3.zero;
+		if ( route.Length > 0 )
+		{
+			OrbitTarget next = route[m_routeIndex];
+			m_routeIndex = (m_routeIndex + 1) % route.Length;
+			// The target it stands on is passed over: a web to it would have no length.
+			if ( next != m_orbitTarget )
+			{
+				MoveToOrbitTarget(next, AISpiderWebNavGraph.Instance ? AISpiderWebNavGraph.Instance.FindSpiderWeb(m_orbitTarget, next) : null);
+			}
+		}
 	}
 
 	public override void Destroy(string reason)

@@ -275,7 +275,7 @@ public class Ship : Actor
     /// </summary>
     public bool AttachSpiderWeb(SpiderWeb spiderWeb)
     {
-        if (m_spiderWebCount >= maxSpiderWebs - 1)
+        if (m_spiderWebCount >= maxSpiderWebs)
         {
             return false;
         }

@@ -42,9 +42,16 @@ public class TaxiManager : MonoBehaviour
 				OrbitTarget dest = FindDestinationOrbitTarget(spawnLocation);
 				if (dest)
 				{
-					// Live passengers occupy indices below m_passengerCount, so this takes the
-					// next unused pooled one.
-					Passenger passenger = m_passengers[m_passengerCount ++];
+					// Live passengers occupy indices below m_passengerCount; the next unused pooled
+					// one whose bunny is not aboard the ship is swapped in after them.
+					int free = m_passengerCount;
+					while (IsAboard(m_passengers[free]))
+					{
+						free ++;
+					}
+					Passenger passenger = m_passengers[free];
+					m_passengers[free] = m_passengers[m_passengerCount];
+					m_passengers[m_passengerCount ++] = passenger;
 					
 					passenger.Location = spawnLocation;
 					passenger.Destination = dest;
@@ -113,6 +120,18 @@ public class TaxiManager : MonoBehaviour
 			}
 		}
 		return null;
+	}
+
+	bool IsAboard(Passenger passenger)
+	{
+		for (int i = 0; i < Ship.Instance.PassengerCount; i ++)
+		{
+			if (Ship.Instance.Passengers[i].Passenger == passenger)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	bool IsOrbitTargetOccupied(OrbitTarget orbitTarget)

@@ -6,7 +6,8 @@ public class TimedDeactivate : MonoBehaviour
 	public float duration = 1.0f;
 	public bool startEnabled = true;
 	
-	void Start()
+	// Awake comes before the first OnEnable, so a component started disabled begins no countdown.
+	void Awake()
 	{
 		if (!startEnabled)
 		{

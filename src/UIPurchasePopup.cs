@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Purchase prompt with buy and cancel buttons that rotates through its text variants each time it
+/// Purchase prompt with buy, restore and cancel buttons that rotates through its text variants each time it
 /// opens.
 /// </summary>
 public class UIPurchasePopup : UIPopup
@@ -15,6 +15,7 @@ public class UIPurchasePopup : UIPopup
 	}
 
 	public Collider buyButton;
+	public Collider restoreButton;
 	public Collider cancelButton;
 	public LayerMask layerMask;
 	
@@ -44,7 +45,7 @@ public class UIPurchasePopup : UIPopup
 	}
 	
 	/// <summary>
-	/// Pause or Back cancels at once; a click only acts when it hits one of the two buttons.
+	/// Pause or Back cancels at once; a click only acts when it hits one of the three buttons.
 	/// </summary>
 	protected override void UpdateInput()
 	{
@@ -70,6 +71,10 @@ public class UIPurchasePopup : UIPopup
 					if (hit.collider == buyButton)
 					{
 						HandleBuyButtonPress();
+					}
+					else if (hit.collider == restoreButton)
+					{
+						HandleRestoreButtonPress();
 					}
 					else if (hit.collider == cancelButton)
 					{
