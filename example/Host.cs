@@ -44,6 +44,8 @@ public class Host
 		foreach (GameObject go in Engine.SceneObjects())
 		{
 			string text = Shown(go), printed;
+			// A text that goes out of sight and comes back is seen anew.
+			if (text == null) m_printedTexts.Remove(go.GetInstanceID());
 			if (text == null || m_printedTexts.TryGetValue(go.GetInstanceID(), out printed) && printed == text) continue;
 			m_changedTexts.RemoveAll(pair => pair.Key == go.GetInstanceID());
 			m_changedTexts.Add(new KeyValuePair<int, string>(go.GetInstanceID(), go.name));
@@ -127,17 +129,20 @@ public class Host
 		return best;
 	}
 
-	/// <summary>Presses and releases on the named object, as a finger would.</summary>
+	/// <summary>Presses and releases on the named object, as a finger would, or else on the GUI
+	/// button with that caption.</summary>
 	public bool Tap(string name)
 	{
 		GameObject go = Find(name);
 		Vector3 point;
-		if (!go || !ScreenPoint(go, out point))
+		Rect button;
+		if (go && ScreenPoint(go, out point)) TapAt(point);
+		else if (GUI.FindButton(name, out button)) TapAt(new Vector3(button.x + button.width / 2, Screen.height - button.y - button.height / 2, 0));
+		else
 		{
 			m_print("no object to tap: " + name);
 			return false;
 		}
-		TapAt(point);
 		return true;
 	}
 
@@ -175,7 +180,7 @@ public class Host
 		Vector2 c = new Vector2(Screen.width / 2, Screen.height / 2);
 		for (int i = 0; i < 10; i++)
 		{
-			float half = 50 + d * i / 20;
+			float half = 50 + Mathf.Max(0, -d) / 2 + d * i / 20;
 			Vector2 step = new Vector2(d / 20, 0);
 			Input.SetTouches(new Touch { fingerId = 0, position = c - new Vector2(half, 0), deltaPosition = Vector2.zero - step, phase = TouchPhase.Moved },
 				new Touch { fingerId = 1, position = c + new Vector2(half, 0), deltaPosition = step, phase = TouchPhase.Moved });
@@ -200,13 +205,43 @@ public class Host
 		Frame();
 	}
 
+	/// <summary>"X1 Y1 X2 Y2": drags between two screen points, in pixels from the bottom left.</summary>
+	bool Drag(string points)
+	{
+		string[] p = points.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		float[] v = new float[4];
+		if (p.Length != 4) return false;
+		for (int i = 0; i < 4; i++)
+			if (!float.TryParse(p[i], NumberStyles.Float, CultureInfo.InvariantCulture, out v[i])) return false;
+		Drag(new Vector3(v[0], v[1], 0), new Vector3(v[2], v[3], 0));
+		return true;
+	}
+
 	public void Show()
 	{
 		foreach (GameObject go in Engine.SceneObjects())
 		{
 			if (!go.active) continue;
 			Vector3 p = go.transform.position;
-			m_print(string.Format(CultureInfo.InvariantCulture, "object: {0} ({1:0.##}, {2:0.##}, {3:0.##})", go.name, p.x, p.y, p.z));
+			Camera cam = go.GetComponent<Camera>();
+			m_print(string.Format(CultureInfo.InvariantCulture, "object: {0} ({1:0.##}, {2:0.##}, {3:0.##}){4}", go.name, p.x, p.y, p.z,
+				cam ? string.Format(CultureInfo.InvariantCulture, " camera size {0:0.##} view height {2:0.###}{1}", cam.orthographicSize, cam.enabled ? "" : " off", cam.rect.height) : ""));
+		}
+	}
+
+	/// <summary>What the player hears: each playing source with its clip, volume and pitch, and
+	/// the last one-shot each source played.</summary>
+	public void Sound()
+	{
+		foreach (GameObject go in Engine.SceneObjects())
+		{
+			if (!go.active) continue;
+			foreach (AudioSource a in go.GetComponents<AudioSource>())
+			{
+				if (a.isPlaying)
+					m_print(string.Format(CultureInfo.InvariantCulture, "sound: {0} plays {1} volume {2:0.##} pitch {3:0.##}{4}", go.name, a.clip.name, a.volume, a.pitch, a.mute ? " muted" : ""));
+				if (a.lastOneShot != null) m_print("sound: " + go.name + " last one-shot " + a.lastOneShot.name);
+			}
 		}
 	}
 
@@ -234,9 +269,11 @@ public class Host
 			case "key": Key(arg); break;
 			case "touch2": Touch2(); break;
 			case "pinch" when isNumber: Pinch(number); break;
+			case "drag": if (!Drag(arg)) m_print("unknown command: " + line.Trim()); break;
 			case "wait" when isNumber: Wait(number); break;
 			case "show": Show(); break;
 			case "prefs": Prefs(); break;
+			case "sound": Sound(); break;
 			default: m_print("unknown command: " + line.Trim()); break;
 		}
 		Report();

@@ -39,8 +39,17 @@ public static partial class Scenes
 				GameObject go = Obj("SocialManager");
 				SocialManager social = go.AddComponent<SocialManager>();
 				social.bindings = go.AddComponent<SocialBindings>();
-				social.bindings.leaderboardNameIds = new[] { new SocialBindings.LeaderboardNameId { name = "First Flight", id = "lb.first_flight" } };
+				social.bindings.leaderboardNameIds = new[]
+				{
+					new SocialBindings.LeaderboardNameId { name = "First Flight", id = "lb.first_flight" },
+					new SocialBindings.LeaderboardNameId { name = "Services", id = "lb.services" },
+				};
 				social.bindings.achievementNameIds = new SocialBindings.AchievementNameId[0];
+				Achievement<Achievement_Reverse>(social, "Turnabout", "ach.turnabout", 3);
+				Achievement<Achievement_FeedCount>(social, "Gobbler", "ach.gobbler", 3);
+				Achievement<Achievement_Hats>(social, "Hat Trick", "ach.hat_trick", 1);
+				Achievement<Achievement_AvoidDamage>(social, "Shockproof", "ach.shockproof", 1);
+				social.achievementPopupPrefab = AchievementPopupPrefab;
 				return social;
 			});
 		}
@@ -251,6 +260,7 @@ public static partial class Scenes
 	{
 		GameObject go = Obj("Ship", null, position);
 		go.layer = Layer(ShipLayer);
+		go.tag = "Ship";
 		Rigidbody body = go.AddComponent<Rigidbody>();
 		body.mass = 1;
 		Sphere(go, 0.5f, false);

@@ -194,6 +194,8 @@ public static partial class Scenes
 					{
 						Level("Worm Holes", "wormholes1", 0, 30, 60),
 						Level("Hazards", "hazards1", 0, 30, 60),
+						Level("Black Hole", "blackhole1", 0, 30, 60),
+						Level("Bubbles", "bubbles1", 0, 30, 60),
 						Level("Pickups", "pickups1", 0, 30, 60),
 						Level("Spiders", "spiders1", 0, 30, 60),
 						Level("Cutscene", "cutscene1", 0, 30, 60),
@@ -218,7 +220,8 @@ public static partial class Scenes
 					new HatData { hatName = "nohat", hideInGame = true, prefab = Blank("NoHat") },
 					new HatData { hatName = "tophat", prefab = Blank("TopHat") },
 				};
-				data.keys = new KeyData[0];
+				// Found once every level of chapter 1 has a time.
+				data.keys = new[] { new KeyData { keyName = "goldenKey", subKeys = new[] { "First Flight", "Second Flight", "Third Flight" }, popupPrefab = KeyPopupPrefab } };
 				return data;
 			});
 		}
