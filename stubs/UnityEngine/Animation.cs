@@ -1,18 +1,14 @@
 // Stand-in for the Unity engine's legacy animation (Animation, AnimationState, AnimationClip,
-// AnimationEvent): a plain replacement written for this project. Clips animate nothing (the art is
-// absent); each has a length, and its events call methods by name on the object when play passes
-// their time, so the scripts' animation-driven flow runs.
+// AnimationEvent, AnimationCurve): a plain replacement written for this project. The art is absent:
+// a clip has a length, may move or scale a child along simple curves, and its events call methods
+// by name on the object when play passes their time, so the scripts' animation-driven flow runs.
+// Clips play once.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode
-	{
-		Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8
-	}
-
 	public sealed class AnimationEvent
 	{
 		public string functionName;
@@ -63,7 +59,6 @@ namespace UnityEngine
 		}
 
 		public float length = 1;
-		public WrapMode wrapMode;
 		internal readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
 		internal readonly List<Curve> m_curves = new List<Curve>();
 
@@ -106,8 +101,6 @@ namespace UnityEngine
 		public bool enabled;
 		public float time;
 		public float speed = 1;
-		public float weight;
-		public WrapMode wrapMode;
 
 		public AnimationClip clip { get { return m_clip; } }
 		public string name { get { return m_clip.name; } }
@@ -117,7 +110,6 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour, IEnumerable
 	{
 		public bool playAutomatically = true;
-		public WrapMode wrapMode;
 		List<AnimationState> m_states = new List<AnimationState>();
 		List<string> m_queue = new List<string>();
 		AnimationClip m_clip, m_setClip;
@@ -134,7 +126,7 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			clip.name = newName;
-			m_states.Add(new AnimationState { m_clip = clip, wrapMode = clip.wrapMode });
+			m_states.Add(new AnimationState { m_clip = clip });
 			if (m_clip == null) m_clip = clip;
 		}
 
@@ -164,7 +156,6 @@ namespace UnityEngine
 			m_queue.Clear();
 			state.enabled = true;
 			state.time = 0;
-			state.weight = 1;
 			return true;
 		}
 
@@ -217,27 +208,20 @@ namespace UnityEngine
 				if (!s.enabled) continue;
 				float before = s.time;
 				s.time += dt * s.speed;
-				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
-				bool loops = mode == WrapMode.Loop || mode == WrapMode.PingPong;
 				foreach (AnimationEvent e in s.m_clip.m_events)
 					if (before < e.time && s.time >= e.time || (before == 0 && e.time == 0 && s.time > 0))
 						gameObject.SendMessage(e.functionName);
 				s.m_clip.Sample(transform, Mathf.Min(s.time, s.length));
 				if (s.time < s.length) continue;
-				if (loops)
-					s.time = s.length > 0 ? s.time % s.length : 0;
-				else if (mode != WrapMode.ClampForever)
+				s.enabled = false;
+				s.time = 0;
+				if (m_queue.Count > 0 && !isPlaying)
 				{
-					s.enabled = false;
-					s.time = 0;
-					if (m_queue.Count > 0 && !isPlaying)
-					{
-						string next = m_queue[0];
-						m_queue.RemoveAt(0);
-						AnimationState queued = this[next];
-						queued.enabled = true;
-						queued.time = 0;
-					}
+					string next = m_queue[0];
+					m_queue.RemoveAt(0);
+					AnimationState queued = this[next];
+					queued.enabled = true;
+					queued.time = 0;
 				}
 			}
 		}

@@ -11,7 +11,6 @@ namespace UnityEngine
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000;
 		public float depth;
-		public Color backgroundColor;
 		public int cullingMask = ~0;
 		Rect m_rect = new Rect(0, 0, 1, 1);
 		float m_aspect = -1;
@@ -32,7 +31,7 @@ namespace UnityEngine
 			get
 			{
 				foreach (Camera c in allCameras)
-					if (c.CompareTag("MainCamera")) return c;
+					if (c.tag == "MainCamera") return c;
 				return null;
 			}
 		}
@@ -106,11 +105,10 @@ namespace UnityEngine
 	public static class Input
 	{
 		static Vector3 s_mousePosition;
-		static readonly bool[] s_held = new bool[3], s_down = new bool[3], s_up = new bool[3];
+		static readonly bool[] s_held = new bool[3], s_down = new bool[3];
 		static Touch[] s_touches = new Touch[0];
 		static readonly HashSet<string> s_buttonsDown = new HashSet<string>();
 		static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
-		static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 
 		public static Vector3 mousePosition { get { return s_mousePosition; } }
 		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
@@ -119,18 +117,16 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { return s_touches[index]; }
 		public static bool GetMouseButton(int button) { return s_held[button]; }
 		public static bool GetMouseButtonDown(int button) { return s_down[button]; }
-		public static bool GetMouseButtonUp(int button) { return s_up[button]; }
 		public static bool GetButtonDown(string buttonName) { return s_buttonsDown.Contains(buttonName); }
-		public static bool GetButton(string buttonName) { return s_buttonsDown.Contains(buttonName); }
 		public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
-		public static float GetAxis(string axisName) { return s_axes.TryGetValue(axisName, out float v) ? v : 0; }
+		/// <summary>No axes are fed: the game reads them only in input modes it never takes.</summary>
+		public static float GetAxis(string axisName) { return 0; }
 
 		/// <summary>Host: moves the mouse and holds or releases its left button.</summary>
 		public static void SetMouse(Vector3 position, bool held)
 		{
 			s_mousePosition = position;
 			if (held && !s_held[0]) s_down[0] = true;
-			if (!held && s_held[0]) s_up[0] = true;
 			s_held[0] = held;
 		}
 
@@ -142,14 +138,11 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key) { s_keysDown.Add(key); }
 
-		public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
-
 		internal static void EndFrame()
 		{
-			for (int i = 0; i < 3; i++) s_down[i] = s_up[i] = false;
+			for (int i = 0; i < 3; i++) s_down[i] = false;
 			s_buttonsDown.Clear();
 			s_keysDown.Clear();
-			s_axes.Clear();
 		}
 
 		internal static void Reset()

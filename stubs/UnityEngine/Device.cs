@@ -25,7 +25,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			m_request = Fetch(url);
 		}
 
@@ -56,7 +55,6 @@ namespace UnityEngine
 			set { s_client = new HttpClient(new HttpClientHandler { Proxy = value }) { Timeout = TimeSpan.FromSeconds(30) }; }
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return m_request.IsCompleted; } }
 		public string error { get { WaitUntilDone(); return m_error; } }
 		public string text { get { WaitUntilDone(); return m_text; } }

@@ -18,7 +18,6 @@ namespace UnityEngine
 			public MonoBehaviour target;
 			public string method;
 			public float time;
-			public float repeat;
 		}
 
 		static readonly List<GameObject> s_objects = new List<GameObject>();
@@ -312,7 +311,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Sends a message to every started, enabled behaviour of the active objects.</summary>
-		public static void Broadcast(string message)
+		static void Broadcast(string message)
 		{
 			foreach (GameObject go in SceneObjects())
 			{
@@ -371,19 +370,9 @@ namespace UnityEngine
 
 		internal static void AddCoroutine(Coroutine co) { s_coroutines.Add(co); }
 
-		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour mb, string method, float time)
 		{
-			s_invokes.Add(new Invocation { target = mb, method = method, time = Time.time + time, repeat = repeat });
-		}
-
-		internal static void CancelInvoke(MonoBehaviour mb, string method)
-		{
-			s_invokes.RemoveAll(i => i.target == (object)mb && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour mb, string method)
-		{
-			return s_invokes.Exists(i => i.target == (object)mb && i.method == method);
+			s_invokes.Add(new Invocation { target = mb, method = method, time = Time.time + time });
 		}
 
 		static void RunInvokes()
@@ -391,10 +380,7 @@ namespace UnityEngine
 			foreach (Invocation i in s_invokes.ToArray())
 			{
 				if (i.time > Time.time) continue;
-				if (i.repeat > 0 && !i.target.m_destroyed)
-					i.time += i.repeat;
-				else
-					s_invokes.Remove(i);
+				s_invokes.Remove(i);
 				if (!i.target.m_destroyed) Call(i.target, i.method, null);
 			}
 		}
@@ -458,7 +444,6 @@ namespace UnityEngine
 		public static float time { get { return m_time; } }
 		public static float deltaTime { get { return m_deltaTime; } }
 		public static float smoothDeltaTime { get { return m_smoothDeltaTime; } }
-		public static float fixedTime { get { return m_fixedTime; } }
 		public static float realtimeSinceStartup { get { return m_realtime; } }
 		public static int frameCount { get { return s_frameCount; } }
 		public static float maximumDeltaTime = 0.3333333f;

@@ -63,8 +63,6 @@ namespace UnityEngine
 				child.gameObject.SetActiveRecursively(state);
 		}
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -125,20 +123,6 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb && !mb.m_destroyed) Engine.Call(mb, methodName, value);
 		}
 
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in Engine.SceneObjects())
-				if (go.m_active && go.name == name) return go;
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.SceneObjects())
-				if (go.m_active && go.tag == tag) return go;
-			return null;
-		}
-
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
@@ -156,7 +140,6 @@ namespace UnityEngine
 		public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
 		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 
-		public bool CompareTag(string tag) { return m_gameObject.tag == tag; }
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() where T : Component { return m_gameObject.GetComponents<T>(); }
@@ -244,8 +227,6 @@ namespace UnityEngine
 		static float Div(float a, float b) { return b == 0 ? a : a / b; }
 
 		public Transform root { get { return m_parent == null ? this : m_parent.root; } }
-		public int childCount { get { return m_children.Count; } }
-		public Transform GetChild(int index) { return m_children[index]; }
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
 		public Transform Find(string name)
@@ -268,9 +249,6 @@ namespace UnityEngine
 			return new Vector3(Div(local.x, m_localScale.x), Div(local.y, m_localScale.y), Div(local.z, m_localScale.z));
 		}
 
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
 		public void Rotate(float xAngle, float yAngle, float zAngle)
 		{
 			m_localRotation = m_localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
@@ -281,9 +259,5 @@ namespace UnityEngine
 		{
 			rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * rotation;
 		}
-
-		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
-
-		public void Translate(Vector3 translation) { position += rotation * translation; }
 	}
 }

@@ -15,15 +15,7 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_deferred;
 		[NonSerialized] internal List<Coroutine> m_coroutines = new List<Coroutine>();
 
-		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, 0); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-
-		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-
-		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-
-		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 
 		/// <summary>Runs the routine up to its first yield at once, as the engine does.</summary>
 		public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
@@ -53,8 +45,6 @@ namespace UnityEngine
 		{
 			foreach (Coroutine co in m_coroutines.ToArray()) co.Stop();
 		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction

@@ -109,40 +109,27 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		internal Vector3 m_point, m_normal;
-		internal Collider m_this, m_other;
 
 		public Vector3 point { get { return m_point; } }
 		public Vector3 normal { get { return m_normal; } }
-		public Collider thisCollider { get { return m_this; } }
-		public Collider otherCollider { get { return m_other; } }
 	}
 
 	public class Collision
 	{
 		internal Collider m_collider;
 		internal ContactPoint[] m_contacts;
-		internal Vector3 m_relativeVelocity;
 
 		public Collider collider { get { return m_collider; } }
 		public ContactPoint[] contacts { get { return m_contacts; } }
-		public Vector3 relativeVelocity { get { return m_relativeVelocity; } }
-		public GameObject gameObject { get { return m_collider.gameObject; } }
-		public Transform transform { get { return m_collider.transform; } }
-		public Rigidbody rigidbody { get { return m_collider.attachedRigidbody; } }
 	}
 
 	public struct RaycastHit
 	{
 		internal Collider m_collider;
-		internal Vector3 m_point, m_normal;
 		internal float m_distance;
 
 		public Collider collider { get { return m_collider; } }
 		public Transform transform { get { return m_collider == null ? null : m_collider.transform; } }
-		public Vector3 point { get { return m_point; } }
-		public Vector3 normal { get { return m_normal; } }
-		public float distance { get { return m_distance; } }
-		public Rigidbody rigidbody { get { return m_collider == null ? null : m_collider.attachedRigidbody; } }
 	}
 
 	public struct LayerMask
@@ -169,7 +156,6 @@ namespace UnityEngine
 			return s_layers.Count - 1;
 		}
 
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_layers.Count ? s_layers[layer] ?? "" : ""; }
 	}
 
 	public static class Physics
@@ -184,9 +170,6 @@ namespace UnityEngine
 			s_ignore[layer2, layer1] = ignore;
 		}
 
-		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return s_ignore[layer1, layer2]; }
 
 		internal static void Reset()
 		{
@@ -249,9 +232,8 @@ namespace UnityEngine
 					Separate(ra, rb, normal, depth);
 					if (entered)
 					{
-						Vector3 rel = (ra ? ra.velocity : Vector3.zero) - (rb ? rb.velocity : Vector3.zero);
-						Collision forA = new Collision { m_collider = b, m_relativeVelocity = rel, m_contacts = new[] { new ContactPoint { m_point = point, m_normal = normal, m_this = a, m_other = b } } };
-						Collision forB = new Collision { m_collider = a, m_relativeVelocity = -rel, m_contacts = new[] { new ContactPoint { m_point = point, m_normal = -normal, m_this = b, m_other = a } } };
+						Collision forA = new Collision { m_collider = b, m_contacts = new[] { new ContactPoint { m_point = point, m_normal = normal } } };
+						Collision forB = new Collision { m_collider = a, m_contacts = new[] { new ContactPoint { m_point = point, m_normal = -normal } } };
 						SendPair(a, b, "OnCollisionEnter", forA, forB);
 					}
 				}
@@ -396,20 +378,18 @@ namespace UnityEngine
 			{
 				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				float t;
-				Vector3 n;
-				if (!Intersect(ray, c, out t, out n) || t > distance || (found && t >= hitInfo.m_distance)) continue;
+				if (!Intersect(ray, c, out t) || t > distance || (found && t >= hitInfo.m_distance)) continue;
 				found = true;
-				hitInfo = new RaycastHit { m_collider = c, m_distance = t, m_point = ray.GetPoint(t), m_normal = n };
+				hitInfo = new RaycastHit { m_collider = c, m_distance = t };
 			}
 			return found;
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, ~0); }
 
-		static bool Intersect(Ray ray, Collider c, out float t, out Vector3 normal)
+		static bool Intersect(Ray ray, Collider c, out float t)
 		{
 			t = 0;
-			normal = Vector3.zero;
 			if (c is SphereCollider s)
 			{
 				Vector3 oc = ray.origin - s.WorldCenter;
@@ -419,16 +399,13 @@ namespace UnityEngine
 				float sq = Mathf.Sqrt(disc);
 				t = -bq - sq;
 				if (t < 0) t = cq <= 0 ? 0 : -bq + sq;
-				if (t < 0) return false;
-				normal = (ray.GetPoint(t) - s.WorldCenter).normalized;
-				return true;
+				return t >= 0;
 			}
 			if (c is BoxCollider b)
 			{
 				Quaternion inv = Quaternion.Inverse(b.transform.rotation);
 				Vector3 o = inv * (ray.origin - b.WorldCenter), d = inv * ray.direction, h = b.HalfExtents;
 				float tMin = 0, tMax = float.MaxValue;
-				int hitAxis = -1;
 				for (int i = 0; i < 3; i++)
 				{
 					float oi = i == 0 ? o.x : i == 1 ? o.y : o.z, di = i == 0 ? d.x : i == 1 ? d.y : d.z, hi = i == 0 ? h.x : i == 1 ? h.y : h.z;
@@ -439,13 +416,11 @@ namespace UnityEngine
 					}
 					float t1 = (-hi - oi) / di, t2 = (hi - oi) / di;
 					if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-					if (t1 > tMin) { tMin = t1; hitAxis = i; }
+					tMin = Mathf.Max(tMin, t1);
 					tMax = Mathf.Min(tMax, t2);
 					if (tMin > tMax) return false;
 				}
 				t = tMin;
-				Vector3 n = hitAxis == 0 ? Vector3.right : hitAxis == 1 ? Vector3.up : Vector3.forward;
-				normal = b.transform.rotation * (n * -Mathf.Sign(Vector3.Dot(n, d)));
 				return true;
 			}
 			return false;

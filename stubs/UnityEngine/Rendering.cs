@@ -17,15 +17,6 @@ namespace UnityEngine
 		Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
 		Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 
-		public Material() { }
-
-		public Material(Material source)
-		{
-			m_colors = new Dictionary<string, Color>(source.m_colors);
-			m_textures = new Dictionary<string, Texture>(source.m_textures);
-			name = source.name;
-		}
-
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureScale = new Vector2(1, 1);
@@ -41,8 +32,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material material;
-
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 	}
 
 	public sealed class MeshRenderer : Renderer
@@ -52,8 +41,6 @@ namespace UnityEngine
 	public sealed class TrailRenderer : Renderer
 	{
 		public float startWidth = 1;
-		public float endWidth;
-		public float time = 5;
 	}
 
 	public sealed class Mesh : Object
@@ -154,7 +141,6 @@ namespace UnityEngine
 		public float pitch = 1;
 		public bool loop;
 		public bool mute;
-		public bool playOnAwake = true;
 		[System.NonSerialized] bool m_playing;
 		[System.NonSerialized] float m_startTime;
 		[System.NonSerialized] public AudioClip lastOneShot;
