@@ -132,7 +132,7 @@ namespace UnityEngine
 			for (int i = 0; i < Mathf.RoundToInt(seconds * 60); i++) Frame(1.0f / 60);
 		}
 
-		/// <summary>Ends the session: every object is destroyed with its OnDisable, as on quitting.</summary>
+		/// <summary>Quits: every object is destroyed with its OnDisable, as when the app ends.</summary>
 		public static void Shutdown()
 		{
 			foreach (GameObject go in s_objects.ToArray())
