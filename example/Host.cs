@@ -14,7 +14,7 @@ public class Host
 
 	readonly Action<string> m_print;
 	readonly Dictionary<int, string> m_printedTexts = new Dictionary<int, string>();
-	readonly List<KeyValuePair<int, string>> m_changedTexts = new List<KeyValuePair<int, string>>();
+	readonly HashSet<int> m_changedTexts = new HashSet<int>();
 	string m_guiText = "";
 	string m_level = "";
 
@@ -47,8 +47,7 @@ public class Host
 			// A text that goes out of sight and comes back is seen anew.
 			if (text == null) m_printedTexts.Remove(go.GetInstanceID());
 			if (text == null || m_printedTexts.TryGetValue(go.GetInstanceID(), out printed) && printed == text) continue;
-			m_changedTexts.RemoveAll(pair => pair.Key == go.GetInstanceID());
-			m_changedTexts.Add(new KeyValuePair<int, string>(go.GetInstanceID(), go.name));
+			m_changedTexts.Add(go.GetInstanceID());
 			m_printedTexts[go.GetInstanceID()] = text;
 		}
 		string gui = string.Join(" ", GUI.shown);
@@ -63,7 +62,7 @@ public class Host
 		foreach (GameObject go in Engine.SceneObjects())
 		{
 			string text = Shown(go);
-			if (text != null && m_changedTexts.Exists(pair => pair.Key == go.GetInstanceID())) m_print("text: " + go.name + ": " + text);
+			if (text != null && m_changedTexts.Contains(go.GetInstanceID())) m_print("text: " + go.name + ": " + text);
 		}
 		m_changedTexts.Clear();
 	}
