@@ -16,13 +16,13 @@ public class Host
 	readonly Dictionary<int, string> m_printedTexts = new Dictionary<int, string>();
 	readonly HashSet<int> m_changedTexts = new HashSet<int>();
 	string m_guiText = "";
-	string m_level = "";
 
 	public Host(Action<string> print)
 	{
 		m_print = print;
 		Application.RegisterLogCallback((message, stack, type) =>
 			m_print((type == LogType.Log ? "log: " : type.ToString().ToLowerInvariant() + ": ") + message));
+		Engine.onLevelLoaded = level => m_print("scene: " + level);
 	}
 
 	public void Load(string scene)
@@ -36,11 +36,6 @@ public class Host
 	public void Frame()
 	{
 		Engine.Frame(FrameTime);
-		if (Application.loadedLevelName != m_level)
-		{
-			m_level = Application.loadedLevelName;
-			m_print("scene: " + m_level);
-		}
 		foreach (GameObject go in Engine.SceneObjects())
 		{
 			string text = Shown(go), printed;

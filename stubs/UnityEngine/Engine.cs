@@ -34,6 +34,9 @@ namespace UnityEngine
 
 		internal static bool BuildingAssets { get { return s_assets > 0; } }
 
+		/// <summary>Host: told the name of each scene once it is built.</summary>
+		public static Action<string> onLevelLoaded;
+
 		/// <summary>Registers the code that builds a scene, as the scene file would.</summary>
 		public static void RegisterScene(string name, Action build) { s_scenes[name] = build; }
 
@@ -223,6 +226,7 @@ namespace UnityEngine
 			s_objects.RemoveAll(go => go.m_destroyed);
 			Application.m_loadedLevelName = name;
 			Build(s_scenes[name]);
+			if (onLevelLoaded != null) onLevelLoaded(name);
 		}
 
 		internal static void Activate(GameObject go, bool recursive)
