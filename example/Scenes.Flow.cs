@@ -9,22 +9,7 @@ public static partial class Scenes
 	{
 		get
 		{
-			return Once("keyPopup", () =>
-			{
-				GameObject go = Obj("KeyPopup");
-				go.layer = Layer(PopupLayer);
-				UICamera(go, PopupLayer, 30);
-				UIPopup popup = go.AddComponent<UIPopup>();
-				popup.content = Obj("KeyContent", go.transform, new Vector3(0, 0, 5)).transform;
-				popup.line1 = Text("KeyLine1", popup.content, new Vector3(0, 1, 0), "Golden Key");
-				popup.line2 = Text("KeyLine2", popup.content, Vector3.zero, "Found!");
-				popup.closeSound = Obj("KeyCloseSound", go.transform, Vector3.zero).AddComponent<SoundEffect>();
-				popup.closeSound.playOnAwake = false;
-				popup.showAnimation = ScaleClip("KeyPopupShow", 0.5f, "KeyContent", 0, 1, null);
-				popup.hideAnimation = ScaleClip("KeyPopupHide", 0.5f, "KeyContent", 1, 0, "OnFinishedHide");
-				Anim(go, popup.showAnimation, popup.hideAnimation);
-				return go;
-			});
+			return Once("keyPopup", () => Popup("KeyPopup", "Key", "Golden Key", "Found!").gameObject);
 		}
 	}
 

@@ -187,27 +187,27 @@ public static partial class Scenes
 		}
 	}
 
+	/// <summary>A popup on its own camera; prefix names its lines (prefix + "Line1").</summary>
+	public static UIPopup Popup(string name, string prefix, string line1, string line2)
+	{
+		GameObject go = Obj(name);
+		go.layer = Layer(PopupLayer);
+		UICamera(go, PopupLayer, 30);
+		UIPopup popup = go.AddComponent<UIPopup>();
+		popup.content = Obj(prefix + "Content", go.transform, new Vector3(0, 0, 5)).transform;
+		popup.line1 = Text(prefix + "Line1", popup.content, new Vector3(0, 1, 0), line1);
+		popup.line2 = Text(prefix + "Line2", popup.content, Vector3.zero, line2);
+		popup.closeSound = Obj(prefix + "CloseSound", go.transform, Vector3.zero).AddComponent<SoundEffect>();
+		popup.closeSound.playOnAwake = false;
+		popup.showAnimation = ScaleClip(prefix + "Show", 0.5f, prefix + "Content", 0, 1, null);
+		popup.hideAnimation = ScaleClip(prefix + "Hide", 0.5f, prefix + "Content", 1, 0, "OnFinishedHide");
+		Anim(go, popup.showAnimation, popup.hideAnimation);
+		return popup;
+	}
+
 	public static UIPopup UnlockPopupPrefab
 	{
-		get
-		{
-			return Once("unlockPopup", () =>
-			{
-				GameObject go = Obj("UnlockPopup");
-				go.layer = Layer(PopupLayer);
-				UICamera(go, PopupLayer, 30);
-				UIPopup popup = go.AddComponent<UIPopup>();
-				popup.content = Obj("Content", go.transform, new Vector3(0, 0, 5)).transform;
-				popup.line1 = Text("PopupLine1", popup.content, new Vector3(0, 1, 0), "");
-				popup.line2 = Text("PopupLine2", popup.content, Vector3.zero, "");
-				popup.closeSound = Obj("CloseSound", go.transform, Vector3.zero).AddComponent<SoundEffect>();
-				popup.closeSound.playOnAwake = false;
-				popup.showAnimation = ScaleClip("PopupShow", 0.5f, "Content", 0, 1, null);
-				popup.hideAnimation = ScaleClip("PopupHide", 0.5f, "Content", 1, 0, "OnFinishedHide");
-				Anim(go, popup.showAnimation, popup.hideAnimation);
-				return popup;
-			});
-		}
+		get { return Once("unlockPopup", () => Popup("UnlockPopup", "Popup", "", "")); }
 	}
 
 	public static UIGlowingPaw GlowingPaw(Transform parent, Vector3 position)
