@@ -93,8 +93,12 @@ public static partial class Scenes
 
 		IntroPlayerTrigger trigger = Obj("PlayerTrigger", null, planet2.transform.position).AddComponent<IntroPlayerTrigger>();
 		Sphere(trigger.gameObject, 7, true);
-		trigger.OnTriggered += clockwork.SetWorried;
-		trigger.OnTriggered += () => ai.MoveToOrbit(planet3, true, OrbitDirection.Undefined);
+
+		IntroTutorial tutorial = Obj("Tutorial").AddComponent<IntroTutorial>();
+		tutorial.playerTrigger = trigger;
+		tutorial.clockworkBunny = clockwork;
+		tutorial.aiShip = ai;
+		tutorial.aiShipDestination = planet3;
 
 		IntroSpiderWebBunny web = Obj("WebBunny", null, new Vector3(-25, 0, 26)).AddComponent<IntroSpiderWebBunny>();
 		Sphere(web.gameObject, 1, true);

@@ -45,6 +45,7 @@ public class PiecesTests
 
 		// Arriving at Planet2 trips the trigger: the bunny cries and the AI ship takes it.
 		Assert.True(Play.Until(host, () => Host.TextOf("ClockworkBunnyWah") == "Wah!", 4));
+		Assert.True(GameManager.Instance.TutorialActive);
 		Assert.True(Play.Until(host, () => Find("WrappedClockworkBunny(Clone)"), 6));
 		Assert.Same(Find("AIShip").transform, Find("WrappedClockworkBunny(Clone)").transform.parent);
 		Assert.Null(Find("ClockworkBunny"));
