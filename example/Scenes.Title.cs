@@ -130,11 +130,10 @@ public static partial class Scenes
 		camera.orthographicSize = 10;
 		camera.cullingMask = ~Mask(GuiLayer, PauseLayer, LoadingLayer, PopupLayer);
 
-		if (!SoundManager.Instance) Object.Instantiate(SoundManagerPrefab);
-
 		FrontEnd frontEnd = Obj("FrontEnd").AddComponent<FrontEnd>();
 		frontEnd.gameData = Data;
 		frontEnd.loadingScreenPrefab = LoadingScreenPrefab;
+		frontEnd.SoundManagerPrefab = SoundManagerPrefab;
 		frontEnd.buttonLayerMask = Mask(MenuLayer);
 
 		GameObject list = Obj("ChapterList");

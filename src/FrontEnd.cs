@@ -11,6 +11,7 @@ public class FrontEnd : MonoBehaviour
 	
 	public GameData gameData;
 	public LoadingScreen loadingScreenPrefab;
+	public SoundManager SoundManagerPrefab;
 	
 	public FrontEndScreen firstScreen;
 	public float transitionTime = 1.0f;
@@ -200,6 +201,10 @@ public class FrontEnd : MonoBehaviour
 	private void Awake()
 	{
 		Instance = this;
+		if (!SoundManager.Instance)
+		{
+			Instantiate(SoundManagerPrefab);
+		}
 	}
 
 	private void Start()
