@@ -137,6 +137,8 @@ public static partial class Scenes
 		GameObject go = Button(name, parent, position, label);
 		UIPauseScreenToggleButton toggle = go.AddComponent<UIPauseScreenToggleButton>();
 		toggle.clickObject = Obj(name + "Click", go.transform, Vector3.zero);
+		Renderer(toggle.clickObject);
+		toggle.clickObject.AddComponent<UIPauseScreenClickEffect>();
 		toggle.toggleObject = Text(name + "Off", go.transform, Vector3.zero, "(off)").gameObject;
 		return toggle;
 	}

@@ -88,10 +88,12 @@ public class FlowTests
 		Assert.Equal("Drag to look around", Host.TextOf("DragSignpostText"));
 		host.Tap("MusicButton");
 		Assert.Equal("(off)", Host.TextOf("MusicButtonOff"));
+		Assert.True(Host.Find("MusicButtonClick"));
 		Camera cam = ShipFollowCamera.Instance.camera;
 		float x = cam.transform.position.x;
 		host.Drag(new Vector3(480, 320, 0), new Vector3(300, 320, 0));
 		host.Wait(1);
+		Assert.Null(Host.Find("MusicButtonClick"));
 		Assert.True(cam.transform.position.x > x + 10, "dragged and flung right");
 		host.Pinch(200);
 		Assert.True(cam.orthographicSize < 25, "fingers apart zoom in");
