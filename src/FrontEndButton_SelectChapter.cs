@@ -10,10 +10,19 @@ public class FrontEndButton_SelectChapter : FrontEndButton
 	private GameModeData m_gameMode;
 	private ChapterData m_chapter;
 
-	public void Setup(GameModeData gameMode, ChapterData chapter)
+	/// <summary>
+	/// The game mode is the one of the front end's game data that holds the chapter.
+	/// </summary>
+	public void Setup(ChapterData chapter)
 	{
-		m_gameMode = gameMode;
 		m_chapter = chapter;
+		foreach (GameModeData gameMode in FrontEnd.Instance.gameData.gameModes)
+		{
+			if (System.Array.IndexOf(gameMode.chapters, chapter) >= 0)
+			{
+				m_gameMode = gameMode;
+			}
+		}
 	}
 
 	public override void OnPress()

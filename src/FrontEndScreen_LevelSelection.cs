@@ -198,7 +198,7 @@ public class FrontEndScreen_LevelSelection : FrontEndScreen
 		m_chapterData = chapter;
 
 		// Setup the chapter button
-		chapterButton.Setup(gameModeData, chapter);
+		chapterButton.Setup(chapter);
 		
 		// Determine the number of buttons we need
 		int numButtons = chapter.levels.Length;
