@@ -79,6 +79,11 @@ public static partial class Scenes
 		AIShip ai = enemy.AddComponent<AIShip>();
 		ai.initialOrbitTarget = enemyPlanet;
 		ai.modelTransform = Obj("EnemyShipBody", enemy.transform, Vector3.zero).transform;
+		// A creature at TailPlanet's centre whose tail lies across the planet's orbit.
+		OrbitTarget tailPlanet = Planet(level, "TailPlanet", new Vector3(0, 0, -20), 3);
+		ActorTail tail = Obj("Serpent", null, tailPlanet.transform.position).AddComponent<ActorTail>();
+		tail.owner = tail.gameObject.AddComponent<Actor>();
+		Ball<ActorTailSegment>("TailSegment", tailPlanet, 180, 0.5f, false).tail = tail;
 	}
 
 	/// <summary>The only planet collapses a few seconds in, with the ship on its orbit; the

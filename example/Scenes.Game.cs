@@ -280,6 +280,8 @@ public static partial class Scenes
 			return fx;
 		});
 		ship.bulletTimeEffect = Blank("BulletTimeEffect");
+		ship.trail = Obj("Trail", go.transform, Vector3.zero).AddComponent<Trail>();
+		Obj("BoostTrail", ship.modelTransform, Vector3.zero).AddComponent<BoostTrail>();
 		ship.thrustBoostLevels = new[]
 		{
 			new Ship.ThrustBoostLevel { angleMax = 30, speedBoost = 5, spiderWebSpeedMin = -1000, spiderWebSpeedBoost = 5 },
@@ -413,8 +415,12 @@ public static partial class Scenes
 	static void Level1()
 	{
 		LevelParts level = RescueLevel(new Vector3(0, 0, 22), new Vector3(4, 0, 0), new Vector3(19, 0, 10));
-		Planet(level, "Planet1", Vector3.zero, 4);
-		Planet(level, "Planet2", new Vector3(15, 0, 10), 4);
-		Planet(level, "Planet3", new Vector3(-15, 0, 15), 4);
+		OrbitTarget planet1 = Planet(level, "Planet1", Vector3.zero, 4);
+		OrbitTarget planet2 = Planet(level, "Planet2", new Vector3(15, 0, 10), 4);
+		Planet(level, "Planet3", new Vector3(-15, 0, 15), 4).gameObject.AddComponent<Booster>().speed = 5;
+		// While the ship orbits Planet1 the camera frames it with Planet2.
+		CameraVolume volume = Obj("CameraVolume", null, new Vector3(7.5f, 0, 5)).AddComponent<CameraVolume>();
+		volume.ownerOrbitTarget = planet1;
+		volume.linkedOrbitTargets = new[] { planet1, planet2 };
 	}
 }

@@ -21,6 +21,9 @@ public class FlightTests
 		Ship ship = Ship.Instance;
 		Assert.True(Play.Until(host, () => Orbiting("Planet1"), 3));
 		host.Wait(1.7f);
+		// Planet1's camera volume frames it with Planet2; Planet3's booster quickens the orbit.
+		Assert.True(FlatDistance(Camera.main.transform.position, Host.Find("CameraVolume").transform.position) < 1);
+		float cruise = Mathf.Abs(ship.CurrentOrbitAngleSpeed);
 		host.Tap("Planet2");
 		string started = Host.TextOf("Timer");
 		Assert.True(Play.Until(host, () => !ship.InOrbit && FlatDistance(ship.transform.position, Host.Find("Planet2").transform.position) < 7, 6));
@@ -39,6 +42,7 @@ public class FlightTests
 		Assert.Equal(direction, ship.CurrentOrbitDirection);
 		host.Wait(2);
 		Assert.True(FlatDistance(Camera.main.transform.position, ship.CurrentOrbitTarget.transform.position) < 5);
+		Assert.True(Mathf.Abs(Mathf.Abs(ship.CurrentOrbitAngleSpeed) - cruise) > 1);
 	}
 
 	[Fact]
@@ -72,7 +76,7 @@ public class FlightTests
 		string[,] hazards =
 		{
 			{ "MinePlanet", "mine" }, { "RockPlanet", "hazard" }, { "Sun", "heat" }, { "FencePlanet", "electricity" },
-			{ "LaserPlanet", "heat" }, { "MissilePlanet", "missile" }, { "EnemyPlanet", "enemy" },
+			{ "LaserPlanet", "heat" }, { "MissilePlanet", "missile" }, { "EnemyPlanet", "enemy" }, { "TailPlanet", "enemy" },
 		};
 		for (int i = 0; i < hazards.GetLength(0); i++)
 		{
@@ -84,7 +88,7 @@ public class FlightTests
 			Assert.Equal(i >= 4, Host.TextOf("SkipSignpostText") == "Skip this level?");
 			host.Key("Restart");
 		}
-		Assert.Equal(7, PlayerPrefs.GetInt("levelFailedCount"));
+		Assert.Equal(8, PlayerPrefs.GetInt("levelFailedCount"));
 	}
 
 	[Fact]
