@@ -594,11 +594,6 @@ namespace UnityEngine
 			get { return m_Direction; }
 			set { m_Direction = value.normalized; }
 		}
-
-		public Vector3 GetPoint(float distance)
-		{
-			return m_Origin + m_Direction * distance;
-		}
 	}
 
 	public static class Mathf

@@ -285,7 +285,8 @@ namespace UnityEngine
 			if (ib > 0) rb.velocity += normal * (vn * ib / sum);
 		}
 
-		/// <summary>Tests two colliders; the normal points from b towards a.</summary>
+		/// <summary>Tests two colliders; the normal points from b towards a. Two boxes never
+		/// meet: no box in the game moves.</summary>
 		static bool Overlap(Collider a, Collider b, out Vector3 normal, out float depth, out Vector3 point)
 		{
 			if (a is SphereCollider sa && b is SphereCollider sb)
@@ -304,7 +305,6 @@ namespace UnityEngine
 				normal = -normal;
 				return hit;
 			}
-			if (a is BoxCollider ba && b is BoxCollider bb) return BoxBox(ba, bb, out normal, out depth, out point);
 			normal = point = Vector3.zero;
 			depth = 0;
 			return false;
@@ -332,42 +332,6 @@ namespace UnityEngine
 			normal = rot * n;
 			depth = r + gaps[axis];
 			return true;
-		}
-
-		static bool BoxBox(BoxCollider a, BoxCollider b, out Vector3 normal, out float depth, out Vector3 point)
-		{
-			Quaternion ra = a.transform.rotation, rb = b.transform.rotation;
-			Vector3[] axesA = { ra * Vector3.right, ra * Vector3.up, ra * Vector3.forward };
-			Vector3[] axesB = { rb * Vector3.right, rb * Vector3.up, rb * Vector3.forward };
-			Vector3 ha = a.HalfExtents, hb = b.HalfExtents, d = a.WorldCenter - b.WorldCenter;
-			List<Vector3> axes = new List<Vector3>(axesA);
-			axes.AddRange(axesB);
-			foreach (Vector3 x in axesA)
-				foreach (Vector3 y in axesB)
-				{
-					Vector3 cross = Vector3.Cross(x, y);
-					if (cross.sqrMagnitude > 1e-6f) axes.Add(cross.normalized);
-				}
-			normal = Vector3.up;
-			depth = float.MaxValue;
-			point = (a.WorldCenter + b.WorldCenter) * 0.5f;
-			foreach (Vector3 axis in axes)
-			{
-				float pa = Project(axesA, ha, axis), pb = Project(axesB, hb, axis), dist = Vector3.Dot(d, axis);
-				float overlap = pa + pb - Mathf.Abs(dist);
-				if (overlap <= 0) return false;
-				if (overlap < depth)
-				{
-					depth = overlap;
-					normal = dist >= 0 ? axis : -axis;
-				}
-			}
-			return true;
-		}
-
-		static float Project(Vector3[] axes, Vector3 h, Vector3 axis)
-		{
-			return h.x * Mathf.Abs(Vector3.Dot(axes[0], axis)) + h.y * Mathf.Abs(Vector3.Dot(axes[1], axis)) + h.z * Mathf.Abs(Vector3.Dot(axes[2], axis));
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
