@@ -21,7 +21,9 @@ public class AndroidUtils
         IntPtr dir_object = JNI.CallObjectMethod(activity, getActivityCacheDirID);
         // Returns modified UTF-8; reading it as ANSI can misread non-ASCII characters.
         IntPtr dir_c_ptr = JNI.GetStringUTFChars(dir_object, 0);
-        return Marshal.PtrToStringAnsi(dir_c_ptr);
+        string dir = Marshal.PtrToStringAnsi(dir_c_ptr);
+        JNI.ReleaseStringUTFChars(dir_object, dir_c_ptr);
+        return dir;
     }
 
 
@@ -35,7 +37,9 @@ public class AndroidUtils
         int getActivityFilesDirID = JNI.GetMethodID(activityClass, "getActivityFilesDir", "()Ljava/lang/String;");
         IntPtr dir_object = JNI.CallObjectMethod(activity, getActivityFilesDirID);
         IntPtr dir_c_ptr = JNI.GetStringUTFChars(dir_object, 0);
-        return Marshal.PtrToStringAnsi(dir_c_ptr);
+        string dir = Marshal.PtrToStringAnsi(dir_c_ptr);
+        JNI.ReleaseStringUTFChars(dir_object, dir_c_ptr);
+        return dir;
     }
 
 }

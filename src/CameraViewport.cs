@@ -23,9 +23,7 @@ public class CameraViewport : MonoBehaviour
 		if (AdMobManager.Instance && AdMobManager.Instance.AdShowing)
 		{
 			// We need to adjust the height down by the same proportion as Admob's height
-			int min = Mathf.Min(Screen.height, Screen.width);
-			// Dividing by the smaller screen side gives the same factor in portrait and landscape.
-			float factor = AdMobManager.Instance.Height / min;
+			float factor = AdMobManager.Instance.Height / Screen.height;
 			// Rect Y starts at the bottom, so a factor of 0.1 gives a height of 0.9 and leaves the
 			// top tenth free for the ad.
 			camera.rect = new Rect(0, 0, 1, 1 - factor);

@@ -10,8 +10,8 @@ public class CurveUtils
   }
 
   /// <summary>
-  /// This is a coarse-to-fine search. It samples `iterations` points from t0, then searches the one
-  /// step after the best sample again, `recursions` more times.
+  /// This is a coarse-to-fine search. It samples `iterations` points from t0, then searches one
+  /// step either side of the best sample again, `recursions` more times.
   /// </summary>
   public static float ClosestHermiteTime(Vector3 p0, Vector3 m0, Vector3 p1, Vector3 m1, Vector3 pos, float t0, float t1, int iterations, int recursions)
   {
@@ -30,8 +30,8 @@ public class CurveUtils
       time += step;
     }
     // Example: t0=0, t1=1 and 10 iterations give step 0.1. If 0.3 is best, the next pass searches
-    // 0.3 to 0.4.
-    return recursions <= 0 ? closestTime : CurveUtils.ClosestHermiteTime(p0, m0, p1, m1, pos, closestTime, closestTime + step, iterations, recursions - 1);
+    // 0.2 to 0.4.
+    return recursions <= 0 ? closestTime : CurveUtils.ClosestHermiteTime(p0, m0, p1, m1, pos, closestTime - step, closestTime + step, iterations, recursions - 1);
   }
 
   /// <summary>

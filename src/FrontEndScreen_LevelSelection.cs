@@ -119,9 +119,6 @@ public class FrontEndScreen_LevelSelection : FrontEndScreen
 		// The first unlock check waits unlockCheckDelay seconds so the unlock effects play after
 		// the screen has settled.
 		m_unlockCheckTimer = unlockCheckDelay;
-		
-		// Call next transition event
-		base.OnTransitionIn();
 	}
 
 	public override void OnTransitionOut()

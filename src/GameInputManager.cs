@@ -89,7 +89,7 @@ public class GameInputManager : MonoBehaviour
 		
 			// Each finger's motion is projected on the line between them; positive when they move
 			// apart, negative when together.
-			m_inputPinchDelta = Vector2.Dot(Input.touches[0].deltaPosition, lineDirection) - Vector2.Dot(Input.touches[1].deltaPosition, lineDirection);
+			m_inputPinchDelta = Vector2.Dot(Input.touches[1].deltaPosition, lineDirection) - Vector2.Dot(Input.touches[0].deltaPosition, lineDirection);
 			m_inputPinching = m_inputPinchDelta != 0;
 			
 			Debug.Log("Val: " + m_inputPinchDelta + ", " + Input.touches[0].deltaPosition + ", " + Input.touches[1].deltaPosition + ", " + lineDirection);
@@ -187,6 +187,7 @@ public class GameInputManager : MonoBehaviour
 						{
 							Vector3 mouseDeltaNormalized = m_filteredMouseDelta * (1.0f / filteredMouseMagnitude);
 							SelectOrbitTargetInDirection(mouseDeltaNormalized);
+							m_nextAllowedGestureTime = Time.realtimeSinceStartup + gestureIntervalMin;
 							
 							gestureStartPos = Ship.Instance.transform.position;
 							m_gestureDir = mouseDeltaNormalized;

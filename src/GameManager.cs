@@ -123,7 +123,7 @@ public class GameManager : MonoBehaviour
 	private GameObject m_unlockPopup = null;
 	private List<string> m_unlocksShown = new List<string>();
 	
-	private bool m_allUnlocksShown = false;
+	private bool m_allUnlocksShown = true;
 	int m_gainedStarCount = 0;
 	GameModeData m_currentGameMode;
 	public float CurrentBulletTimeScale {
@@ -545,9 +545,9 @@ public class GameManager : MonoBehaviour
 	{
 		
 		 // After finishing, time runs at full speed for m_finishDelay, then slows linearly to zero
-		 // over m_finishSlowDuration; with a zero duration it stops at once.
+		 // over m_finishSlowDuration of unscaled time; with a zero duration it stops at once.
 		 if(m_finished) {
-			m_finishTimer += Time.deltaTime;
+			m_finishTimer += Time.timeScale > 0 ? Time.deltaTime / Time.timeScale : 0;
 			
 			if(m_finishTimer > m_finishDelay) {
 				if(m_finishTimer < m_finishDelay + m_finishSlowDuration) {

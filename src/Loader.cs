@@ -54,7 +54,12 @@ public class Loader : MonoBehaviour
 		}
 		
 		if ( this.ship )
-		    this.shipStart = this.ship.transform;		
+		{
+			// A copy of the ship's starting pose, so the lerp does not chase the moving ship.
+			this.shipStart = new GameObject( "ShipStart" ).transform;
+			this.shipStart.position = this.ship.transform.position;
+			this.shipStart.rotation = this.ship.transform.rotation;
+		}
 		
 		// Restores time in case the previous scene left it paused.
 		Time.timeScale = 1.0f;

@@ -237,7 +237,7 @@ public class LoadingScreen : CameraViewport
 					
 					SetState( State.WaitingToContinue );
 				}
-				else
+				else if (!m_showingHint || !m_promptToContinue)
 				{
 					FadeInLevel();
 				}

@@ -484,9 +484,9 @@ public class OrbSpider : Actor
 
 	private void LateUpdate()
 	{
-		// Lerp by Time.deltaTime eases the roll toward its target at a rate tied to frame time and
-		// not a fixed fraction.
-		m_turnRollAngle = Mathf.Lerp(m_turnRollAngle, m_turnRollAngleTarget, Time.deltaTime);
+		// Lerp by Time.deltaTime times turnRollFilter eases the roll toward its target at a rate tied
+		// to frame time and not a fixed fraction.
+		m_turnRollAngle = Mathf.Lerp(m_turnRollAngle, m_turnRollAngleTarget, Time.deltaTime * turnRollFilter);
 		float frame = m_turnRollAngle;
 		modelTransform.localRotation = Quaternion.AngleAxis(frame, Vector3.forward);
 	}

@@ -108,7 +108,7 @@ public class PuzzleIntroCamera : MonoBehaviour
                 // Estimates the braking distance from the current speed and uses it to choose when
                 // to start slowing.
                 float timeToStop = m_ratioSpeed / m_ratioAcceleration;
-                float distToStop = m_ratioSpeedMax * timeToStop + 0.5f * -m_ratioAcceleration * timeToStop * timeToStop;
+                float distToStop = m_ratioSpeed * timeToStop + 0.5f * -m_ratioAcceleration * timeToStop * timeToStop;
                 // Accelerate until the remaining fraction is no more than the braking distance,
                 // then decelerate.
                 if ( m_ratio < 1.0f - distToStop )

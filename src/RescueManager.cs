@@ -18,10 +18,10 @@ public class RescueManager : MonoBehaviour
 
   public int TotalBunnyCount { get { return m_totalBunnyCount; } } 
   /// <summary>
-  /// Counts bunnies not yet picked up, so rescued ones still count as held once removed from
-  /// required; zero means every bunny is aboard or delivered.
+  /// Counts bunnies not yet picked up, rescued or killed; zero means every bunny left alive is
+  /// aboard or delivered.
   /// </summary>
-  public int RemainingBunnyCount { get { return m_totalBunnyCount - m_heldBunnyCount; } }
+  public int RemainingBunnyCount { get { return m_totalBunnyCount - m_heldBunnyCount - m_rescuedBunnyCount - m_killedBunnyCount; } }
 
 	public void PickupBunny()
 	{

@@ -75,10 +75,9 @@ public class SessionData {
         if (node.Name != nodeName) return false;
         try
         {
-            // A date that fails to parse does not throw; it leaves m_date at DateTime.MinValue.
-            DateTime.TryParseExact(node.Attributes["date"].Value,
+            if (!DateTime.TryParseExact(node.Attributes["date"].Value,
                     "u", null, System.Globalization.DateTimeStyles.AssumeUniversal
-                    , out m_date);
+                    , out m_date)) return false;
             m_levelName = node.Attributes["levelName"].Value;
             m_time = float.Parse(node.Attributes["time"].Value);
             // Expects the enum member name as written by Serialize.

@@ -747,7 +747,7 @@ public class Ship : Actor
         m_passengerCount = index;
         AddFear(fearMax, true);
 
-        return true;
+        return removed;
     }
 
     private void EnterWormHole(WormHole wormHole)
@@ -857,7 +857,10 @@ public class Ship : Actor
 
         base.Destroy(reason);
 
-        Destroy(m_targetIndicatorInstance.gameObject);
+        if (m_targetIndicatorInstance)
+        {
+            Destroy(m_targetIndicatorInstance.gameObject);
+        }
 
         if (isPlayer)
         {
@@ -1331,6 +1334,7 @@ public class Ship : Actor
         if (hazard)
         {
             Explode("hazard", hazard.gameObject);
+            return;
         }
 
         ActorTailSegment tailSegment = collider.GetComponent<ActorTailSegment>();
@@ -1672,7 +1676,7 @@ public class Ship : Actor
 
             m_gripRatioModifier = 1.0f;
         }
-        else if (dockDirection.sqrMagnitude <= orbitDockDistance)
+        else if (dockDirection.sqrMagnitude <= orbitDockDistance * orbitDockDistance)
         {
             EnterOrbit(m_orbitTarget);
         }
@@ -1873,7 +1877,7 @@ public class Ship : Actor
             time *= GameManager.Instance.CurrentBulletTimeScaleInv;
         }
 
-        m_turnRollAngle = Mathf.Lerp(m_turnRollAngle, m_turnRollAngleTarget, time);
+        m_turnRollAngle = Mathf.Lerp(m_turnRollAngle, m_turnRollAngleTarget, time * turnRollFilter);
 
         float finalTurningRoll = m_turnRollAngle;
         if (m_barrelRolling)

@@ -99,12 +99,12 @@ public class ShipFollowCamera : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Takes GameInputManager's pinch delta, which is negative while the fingers move apart: that
+	/// Takes GameInputManager's pinch delta, which is positive while the fingers move apart: that
 	/// zooms in by shrinking the orthographic size.
 	/// </summary>
 	public void Zoom(float delta)
 	{
-		camera.orthographicSize = Mathf.Clamp(camera.orthographicSize + delta * zoomSpeed, zoomSizeMin, zoomSizeMax);
+		camera.orthographicSize = Mathf.Clamp(camera.orthographicSize - delta * zoomSpeed, zoomSizeMin, zoomSizeMax);
 	}
 	
 	private Vector3 GetFocus()

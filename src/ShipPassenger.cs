@@ -107,8 +107,9 @@ public class ShipPassenger : MonoBehaviour
 		
 		// Random horizontal drift with Y held at zero; each of X and Z is in [-5, 5].
 		rigidbody.velocity = new Vector3(Random.Range(-5f, 5f), 0, Random.Range(-5f, 5f));
-		// Restarts the layer-switch delay in FixedUpdate for this detachment.
+		// Restarts the layer-switch delay and the drift life in FixedUpdate for this detachment.
 		m_detachedTimer = 0;
+		m_driftExplodeTimer = 0;
 	}
 	
 	/// <summary>

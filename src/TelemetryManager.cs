@@ -27,10 +27,12 @@ public class TelemetryManager : MonoBehaviour
     const float         m_noWiFiRetryTime         = 60;     // how ofter tu check the wifi, if not avsilable
     const float         m_waitDataTime            = 40;
     
+    const float         m_resendTimeOutInitial    = 15f;
     /// <summary>
-    /// Grows by 1.5 on each failure without a cap or reset: 15, 22.5, 33.75 seconds and so on.
+    /// Grows by 1.5 on each failure without a cap: 15, 22.5, 33.75 seconds and so on; a success
+    /// sets it back to 15.
     /// </summary>
-    float   m_resendTimeOut             = 15f;      //  idle between requests
+    float   m_resendTimeOut             = m_resendTimeOutInitial;      //  idle between requests
     
     bool    m_call  = true;                             // if server send as DeCallAgain we break own actio
 
@@ -99,6 +101,7 @@ public class TelemetryManager : MonoBehaviour
                     // Any response without a transport error counts as delivered, including a
                     // "don't call again" one.
                     m_sessions.Dequeue();               // delete just send message
+                    m_resendTimeOut = m_resendTimeOutInitial;
                 }
                 else
                 {

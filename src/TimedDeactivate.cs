@@ -6,8 +6,7 @@ public class TimedDeactivate : MonoBehaviour
 	public float duration = 1.0f;
 	public bool startEnabled = true;
 	
-	// Awake comes before the first OnEnable, so a component started disabled begins no countdown.
-	void Awake()
+	void Start()
 	{
 		if (!startEnabled)
 		{
@@ -28,5 +27,10 @@ public class TimedDeactivate : MonoBehaviour
 	void OnEnable()
 	{
 		StartCoroutine(DeactivateCoroutine());
+	}
+	
+	void OnDisable()
+	{
+		StopAllCoroutines();
 	}
 }

@@ -26,8 +26,8 @@ public class UITimerText : MonoBehaviour
 
 	public void Show()
 	{
-		animation.Play(showAnim.name);
 		gameObject.SetActiveRecursively(true);
+		animation.Play(showAnim.name);
 		m_visible = true;
 	}
 	

@@ -89,6 +89,12 @@ public class FlightTests
 			host.Key("Restart");
 		}
 		Assert.Equal(8, PlayerPrefs.GetInt("levelFailedCount"));
+		// A ship with no target indicator of its own goes down alone.
+		host.Wait(1);
+		Host.Find("EnemyShip").GetComponent<AIShip>().Explode("mine", null);
+		host.Frame();
+		Assert.Null(Host.Find("EnemyShip"));
+		Assert.False(GameManager.Instance.Finished);
 	}
 
 	[Fact]

@@ -119,6 +119,10 @@ public class FlowTests
 		Material background = LoadingScreen.Instance.background.material;
 		host.Wait(0.25f);
 		Assert.InRange(background.GetColor("_TintColor").a, 0.3f, 0.7f);
+		// A press held through the load waits for its release before the prompt.
+		Input.SetMouse(Vector3.zero, true);
+		host.Wait(2);
+		Input.SetMouse(Vector3.zero, false);
 		Assert.True(Play.Until(host, () => Host.TextOf("ContinueText") == "Tap to continue", 2));
 		Assert.Equal("level2", Application.loadedLevelName);
 		Assert.Equal("Tap a planet", Host.TextOf("HintLine1"));

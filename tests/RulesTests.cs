@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The rules the flight jobs rest on: ratings, orbit exits and queues, passenger
-/// capacity, rescue failure and failure counting.</summary>
+/// capacity, rescue failure and completion, and failure counting.</summary>
 public class RulesTests
 {
 	[Theory]
@@ -67,18 +67,40 @@ public class RulesTests
 		Assert.Equal(capacity, Ship.Instance.PassengerCount);
 	}
 
+	[Fact]
+	public void APassengerLeftAgainDriftsItsWholeLifeBeforeItIsLost()
+	{
+		Host host = Play.Start("taxi1");
+		host.Frame();
+		ShipPassenger passenger = Object.Instantiate(Scenes.ShipPassengerPrefab) as ShipPassenger;
+		for (int i = 0; i < 2; i++)
+		{
+			Ship.Instance.AddPassenger(passenger);
+			passenger.Abandon();
+			host.Wait(3);
+		}
+		Assert.True(passenger.gameObject.active);
+		host.Wait(2.5f);
+		Assert.False(passenger.gameObject.active);
+	}
+
 	[Theory]
-	[InlineData(0, false)]
-	[InlineData(1, true)]
-	public void ALostBunnyFailsTheRescueOnceTheBunniesLeftCannotCoverThoseRequired(int held, bool fails)
+	[InlineData(false, "lost")]
+	[InlineData(true, "Level Complete!")]
+	public void EveryBunnyIsRequiredSoOneLostFailsTheRescueAndAllDeliveredCompleteIt(bool deliver, string message)
 	{
 		Host host = Play.Start("level1");
-		for (int i = 0; i < held; i++) RescueManager.Instance.PickupBunny();
-		RescueManager.Instance.KillBunny("lost");
+		host.Frame();
+		for (int i = 0; i < 2 && deliver; i++)
+		{
+			RescueManager.Instance.PickupBunny();
+			RescueManager.Instance.RescueBunny();
+		}
+		if (!deliver) RescueManager.Instance.KillBunny("lost");
 		host.Wait(0.5f);
-		Assert.Equal(fails, GameManager.Instance.Finished);
-		Assert.Equal(fails ? "lost" : null, Host.TextOf("Message"));
-		Assert.Equal(fails ? null : "2", Host.TextOf("BunnyCount"));
+		Assert.True(GameManager.Instance.Finished);
+		Assert.Equal(message, Host.TextOf("Message"));
+		Assert.Null(Host.TextOf("BunnyCount"));
 	}
 
 	[Theory]

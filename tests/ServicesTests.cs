@@ -228,6 +228,14 @@ public class ServicesTests : IDisposable
 		Application.LoadLevel("level1");
 		host.Wait(1);
 		Assert.Equal(1, Camera.main.rect.height);
+		// Upright, the ad takes its height from the taller side.
+		AdMobManager.Instance.adShowing = true;
+		Screen.width = 640;
+		Screen.height = 960;
+		Camera.main.GetComponent<CameraViewport>().AdjustForAdmob();
+		Screen.width = 960;
+		Screen.height = 640;
+		Assert.Equal(1 - 50 / 960.0f, Camera.main.rect.height, 3);
 	}
 
 	[Theory]

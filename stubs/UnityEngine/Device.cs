@@ -150,5 +150,11 @@ namespace UnityEngine
 		{
 			return Marshal.StringToHGlobalAnsi(s_handles[(int)str]);
 		}
+
+		/// <summary>Frees the characters GetStringUTFChars gave out.</summary>
+		public static void ReleaseStringUTFChars(IntPtr str, IntPtr chars)
+		{
+			Marshal.FreeHGlobal(chars);
+		}
 	}
 }
