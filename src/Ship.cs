@@ -640,11 +640,11 @@ public class Ship : Actor
                 {
                     if (deflectionAngle < boostLevel.angleMax)
                     {
-                        float time = 1.0f;
+                        float timeScale = 1.0f;
 
                         if (isPlayer)
                         {
-                            time *= GameManager.Instance.CurrentBulletTimeScaleInv;
+                            timeScale *= GameManager.Instance.CurrentBulletTimeScaleInv;
                         }
 
                         Vector3 boostDirection = orbitDir.normalized;
@@ -652,7 +652,7 @@ public class Ship : Actor
                         // The boost is scaled by bullet time and capped so speed along the exit
                         // does not pass speedCap. For example, speedBoost 5, speedCap 20, current
                         // speed 17 and scale 1 give min(5, 3) = 3.
-                        float boost = Mathf.Min(boostLevel.speedBoost * time, speedCap * time - speed);
+                        float boost = Mathf.Min(boostLevel.speedBoost * timeScale, speedCap * timeScale - speed);
 
                         Vector3 boostVelocity = boostDirection * boost;
                         rigidbody.AddForce(boostVelocity, ForceMode.VelocityChange);
@@ -761,7 +761,7 @@ public class Ship : Actor
         // Figure out exit direction
         WormHole exit = wormHole.linkedWormHole;
         // The exit point starts from the exit hole's direction away from its orbit target.
-        Vector3 entryDirection = (exit.transform.position - exit.orbitTarget.transform.position).normalized;
+        Vector3 exitDirection = (exit.transform.position - exit.orbitTarget.transform.position).normalized;
 
         float orbitDist = exit.orbitTarget.distance + orbitDistanceOffset;
         // side records which face was crossed, from the velocity against the entry hole's right
@@ -771,15 +771,15 @@ public class Ship : Actor
         // units on radius 4 is 0.5 rad ≈ 28.6°.
         float exitArc = side * (teleportOffset / orbitDist) * Mathf.Rad2Deg;
         Quaternion exitArcRot = Quaternion.AngleAxis(exitArc, Vector3.up);
-        entryDirection = exitArcRot * entryDirection;
+        exitDirection = exitArcRot * exitDirection;
 
         // Now transform the ship's global space orientation into the wormhole space
-        Vector3 exitTangentForward = new Vector3(entryDirection.z * side, 0.0f, -entryDirection.x * side);
+        Vector3 exitTangentForward = new Vector3(exitDirection.z * side, 0.0f, -exitDirection.x * side);
         // Speed is kept, and the direction becomes the exit tangent signed by side.
         Vector3 exitVelocity = exitTangentForward * m_rigidbody.velocity.magnitude;
 
         // Move the ship to the new position
-        transform.position = exit.orbitTarget.transform.position + entryDirection * orbitDist;
+        transform.position = exit.orbitTarget.transform.position + exitDirection * orbitDist;
         transform.rotation = Quaternion.LookRotation(exitTangentForward);
         m_rigidbody.velocity = exitVelocity;
         // EnterOrbit derives angular speed from the velocity, so the velocity must be set first.
@@ -1198,14 +1198,14 @@ public class Ship : Actor
         {
             m_invulnerableEffectInstance = Instantiate(invulnerableEffect, transform.position, transform.rotation) as GameObject;
             m_invulnerableEffectInstance.transform.parent = transform;
-            m_invulnerableEffectInstance.gameObject.SetActiveRecursively(false);
+            m_invulnerableEffectInstance.SetActiveRecursively(false);
         }
 
         if (bulletTimeEffect)
         {
             m_bulletTimeEffectInstance = Instantiate(bulletTimeEffect, transform.position, transform.rotation) as GameObject;
             m_bulletTimeEffectInstance.transform.parent = transform;
-            m_bulletTimeEffectInstance.gameObject.SetActiveRecursively(false);
+            m_bulletTimeEffectInstance.SetActiveRecursively(false);
         }
 
         // Effects are created before the first MoveToOrbit, which enables some of them.
@@ -1417,11 +1417,11 @@ public class Ship : Actor
 
         Vector3 shipVector = m_orbitTarget.transform.position - transform.position;
         shipVector.Normalize();
-        float time = 1.0f;
+        float timeScale = 1.0f;
 
         if (isPlayer)
         {
-            time *= GameManager.Instance.CurrentBulletTimeScaleInv;
+            timeScale *= GameManager.Instance.CurrentBulletTimeScaleInv;
         }
 
         float orbitDistance = m_orbitTarget.distance + orbitDistanceOffset;
@@ -1431,7 +1431,7 @@ public class Ship : Actor
         // Entry angular speed comes from the tangential velocity relative to the target: 10
         // units/s on radius 4 gives 2.5 rad/s. Dividing by the bullet-time factor matches
         // UpdateInOrbit, which multiplies by the same factor.
-        m_orbitAngleSpeed = Vector3.Dot(shipVelocity, shipRight) / orbitDistance / time;
+        m_orbitAngleSpeed = Vector3.Dot(shipVelocity, shipRight) / orbitDistance / timeScale;
 
         m_orbitAngleBoostSpeed = 0.0f;
 
@@ -1496,7 +1496,7 @@ public class Ship : Actor
         // Angular speeds are in radians per second, positive for CounterClockwise and negative for
         // Clockwise. This floor of 1 / radius keeps at least one unit per second of tangent speed,
         // even when a booster opposes the direction.
-        float minOrbitTangentAcceleration = 1.0f / orbitDistance;
+        float minOrbitAngleSpeed = 1.0f / orbitDistance;
         // Each passenger lowers the drag that bleeds off excess orbit speed: orbitDrag 5 with 0.5
         // per passenger and 4 passengers leaves 3.
         float actualOrbitDrag = orbitDrag - orbitDragReductionPerPassenger * m_passengerCount;
@@ -1506,11 +1506,11 @@ public class Ship : Actor
         // invulnerableSpeedMultiplier 2 doubles it.
         float orbitAngleSpeedTarget = orbitTangentMax / orbitDistance;
 
-        float linearAcceleration = orbitAcceleration / orbitDistance;
+        float angularAcceleration = orbitAcceleration / orbitDistance;
 
         if (m_orbitDirection == OrbitDirection.CounterClockwise)
         {
-            orbitAngleSpeedTarget = Mathf.Max(minOrbitTangentAcceleration, orbitAngleSpeedTarget + m_orbitAngleBoostSpeed);
+            orbitAngleSpeedTarget = Mathf.Max(minOrbitAngleSpeed, orbitAngleSpeedTarget + m_orbitAngleBoostSpeed);
 
             if (m_orbitAngleSpeed < orbitAngleSpeedTarget)
             {
@@ -1518,43 +1518,43 @@ public class Ship : Actor
                 // applies until the sign changes.
                 if (m_orbitAngleSpeed < 0.0f)
                 {
-                    linearAcceleration = orbitDeceleration / orbitDistance;
+                    angularAcceleration = orbitDeceleration / orbitDistance;
                 }
 
-                linearAcceleration *= invulnerableMultiplier;
+                angularAcceleration *= invulnerableMultiplier;
 
-                m_orbitAngleSpeed = Mathf.Min(orbitAngleSpeedTarget, m_orbitAngleSpeed + linearAcceleration * time);
+                m_orbitAngleSpeed = Mathf.Min(orbitAngleSpeedTarget, m_orbitAngleSpeed + angularAcceleration * time);
             }
             else
             {
                 // Above the target speed only drag slows the orbit, and never below the target.
-                linearAcceleration = actualOrbitDrag / orbitDistance;
-                linearAcceleration *= invulnerableMultiplier;
+                angularAcceleration = actualOrbitDrag / orbitDistance;
+                angularAcceleration *= invulnerableMultiplier;
 
-                m_orbitAngleSpeed = Mathf.Max(orbitAngleSpeedTarget, m_orbitAngleSpeed - linearAcceleration * time);
+                m_orbitAngleSpeed = Mathf.Max(orbitAngleSpeedTarget, m_orbitAngleSpeed - angularAcceleration * time);
             }
         }
         else
         {
-            orbitAngleSpeedTarget = Mathf.Max(minOrbitTangentAcceleration, orbitAngleSpeedTarget - m_orbitAngleBoostSpeed);
+            orbitAngleSpeedTarget = Mathf.Max(minOrbitAngleSpeed, orbitAngleSpeedTarget - m_orbitAngleBoostSpeed);
 
             if (m_orbitAngleSpeed > -orbitAngleSpeedTarget)
             {
                 if (m_orbitAngleSpeed > 0.0f)
                 {
-                    linearAcceleration = orbitDeceleration / orbitDistance;
+                    angularAcceleration = orbitDeceleration / orbitDistance;
                 }
 
-                linearAcceleration *= invulnerableMultiplier;
+                angularAcceleration *= invulnerableMultiplier;
 
-                m_orbitAngleSpeed = Mathf.Max(-orbitAngleSpeedTarget, m_orbitAngleSpeed - linearAcceleration * time);
+                m_orbitAngleSpeed = Mathf.Max(-orbitAngleSpeedTarget, m_orbitAngleSpeed - angularAcceleration * time);
             }
             else
             {
-                linearAcceleration = actualOrbitDrag / orbitDistance;
-                linearAcceleration *= invulnerableMultiplier;
+                angularAcceleration = actualOrbitDrag / orbitDistance;
+                angularAcceleration *= invulnerableMultiplier;
 
-                m_orbitAngleSpeed = Mathf.Min(-orbitAngleSpeedTarget, m_orbitAngleSpeed + linearAcceleration * time);
+                m_orbitAngleSpeed = Mathf.Min(-orbitAngleSpeedTarget, m_orbitAngleSpeed + angularAcceleration * time);
             }
         }
 
@@ -1596,8 +1596,8 @@ public class Ship : Actor
         Quaternion interpHeading = Quaternion.Lerp(transform.rotation, desireHeading, headingFilter * time);
 
         // The radius eases toward the orbit distance instead of snapping.
-        float nodeDistance = Mathf.Lerp(distance, orbitDistance, orbitDistanceFilter * time);
-        Vector3 posTarget = m_orbitTarget.transform.position + forward * nodeDistance;
+        float radius = Mathf.Lerp(distance, orbitDistance, orbitDistanceFilter * time);
+        Vector3 posTarget = m_orbitTarget.transform.position + forward * radius;
         if (m_orbitTarget.rigidbody)
         {
             posTarget += m_orbitTarget.rigidbody.velocity * Time.fixedDeltaTime;
@@ -1639,8 +1639,8 @@ public class Ship : Actor
             m_autoRetargetCooldown -= Time.fixedDeltaTime;
         }
 
-        float time = isPlayer ? GameManager.Instance.CurrentBulletTimeScaleInv : 1.0f;
-        float deltaTime = Time.fixedDeltaTime * time;
+        float timeScale = isPlayer ? GameManager.Instance.CurrentBulletTimeScaleInv : 1.0f;
+        float deltaTime = Time.fixedDeltaTime * timeScale;
 
         Vector3 dockDirection = m_orbitTargetDockPosition - transform.position;
 
@@ -1685,11 +1685,11 @@ public class Ship : Actor
             Vector3 dockDir = dockDirection.normalized;
             // Speeds are divided by the bullet-time factor so the limits below compare in unscaled
             // units.
-            float dockSpeed = Vector3.Dot(dockDir, m_rigidbody.velocity) / time;
-            float speed = m_rigidbody.velocity.magnitude / time;
+            float dockSpeed = Vector3.Dot(dockDir, m_rigidbody.velocity) / timeScale;
+            float speed = m_rigidbody.velocity.magnitude / timeScale;
 
             Vector3 rightDir = Vector3.Cross(Vector3.up, dockDir).normalized;
-            float lateralSpeed = Vector3.Dot(rightDir, m_rigidbody.velocity) / time;
+            float lateralSpeed = Vector3.Dot(rightDir, m_rigidbody.velocity) / timeScale;
             
             float invulnerableMultiplier = 1.0f;
             if (Invulnerable)
@@ -1721,8 +1721,8 @@ public class Ship : Actor
 
             // Grip grows from gripMin to gripMax with speed: speed 10 of speedCap 20 gives 30 with
             // the defaults. It always pushes against the sideways drift.
-            float speedSigmoid = Mathf.Min(1.0f, speed / speedCap) * m_gripRatioModifier;
-            float gripMag = Mathf.Lerp(gripMin, gripMax, speedSigmoid) * time;
+            float gripRatio = Mathf.Min(1.0f, speed / speedCap) * m_gripRatioModifier;
+            float gripMag = Mathf.Lerp(gripMin, gripMax, gripRatio) * timeScale;
             float lateralSpeedClamp = gripMag * deltaTime * -Mathf.Sign(lateralSpeed);
 
             Vector3 gripMovement = rightDir * lateralSpeedClamp;
@@ -1862,8 +1862,8 @@ public class Ship : Actor
                     bodyAnimation.CrossFade(bodyIdleAnimationClip.name);
                 }
 
-                float speedFilter = Mathf.Clamp(rigidbody.velocity.magnitude / speedCap, 0.0f, 1.0f);
-                float animSpeed = Mathf.Lerp(bodyIdleAnimationSpeedMin, bodyIdleAnimationSpeedMax, speedFilter);
+                float speedRatio = Mathf.Clamp(rigidbody.velocity.magnitude / speedCap, 0.0f, 1.0f);
+                float animSpeed = Mathf.Lerp(bodyIdleAnimationSpeedMin, bodyIdleAnimationSpeedMax, speedRatio);
                 bodyAnimation[bodyIdleAnimationClip.name].speed = animSpeed;
             }
     }
