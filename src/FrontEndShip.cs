@@ -302,9 +302,9 @@ public class FrontEndShip : MonoBehaviour
 			// Calculate more about the orbit itself...
 			float orbitAngleOffset = Mathf.Asin(orbitDistance / orbitStartDistance);
 			
-			Vector3 orbitPositionAngle = Quaternion.AngleAxis(orbitAngleOffset *
+			Vector3 orbitPosition = Quaternion.AngleAxis(orbitAngleOffset *
 				-m_orbitDirection * 57.29578f, orbitTransform.forward) * orbitStartWorld;
-			Vector3 worldDestination = orbitPositionAngle - orbitStartWorld;
+			Vector3 worldDestination = orbitPosition - orbitStartWorld;
 			
 			// Transition to the first position
 			TransitionPosition(m_orbitTransform.position + worldDestination +
@@ -318,7 +318,7 @@ public class FrontEndShip : MonoBehaviour
 				
 			// Carries the approach speed into the orbit, capped at orbitSpeedMax; UpdateOrbiting
 			// then eases it towards orbitSpeed.
-			m_orbitSpeed = Mathf.Min(orbitSpeedMax, orbitPositionAngle.magnitude / m_transitionDuration);
+			m_orbitSpeed = Mathf.Min(orbitSpeedMax, orbitPosition.magnitude / m_transitionDuration);
 		}
 	}
 

@@ -259,12 +259,12 @@ public class GameInputManager : MonoBehaviour
 			if (delta >= gestureSelectAngleMax)
 				continue;
 			
-			float distanceFromMin = distance / gestureSelectDistanceMax;
-			float directionFromForward = delta / gestureSelectAngleMax;
+			float distanceRatio = distance / gestureSelectDistanceMax;
+			float angleRatio = delta / gestureSelectAngleMax;
 			
 			// Score is 1 for a target at zero distance straight ahead and falls to 0 at either
 			// limit; e.g. half max distance and half max angle gives 0.25.
-			float combinedScore = (1.0f - distanceFromMin) * (1.0f - directionFromForward);
+			float combinedScore = (1.0f - distanceRatio) * (1.0f - angleRatio);
 			
 			// Strictly greater, so a score of 0 never selects and ties keep the first target
 			// found.

@@ -458,8 +458,8 @@ public class GameManager : MonoBehaviour
 				// A chapter counts as newly unlocked when the total meets its threshold by less
 				// than the stars just gained; with 12 stars, threshold 10 and a gain of 3, the
 				// surplus is 2 and it shows.
-				int starsLeftToCollect = starsCollected - chapter.starsToUnlock;
-				if(starsLeftToCollect >= 0 && starsLeftToCollect < m_gainedStarCount) {
+				int surplusStars = starsCollected - chapter.starsToUnlock;
+				if(surplusStars >= 0 && surplusStars < m_gainedStarCount) {
 					UIPopup uiPopup = Instantiate(unlockPopupPrefab) as UIPopup;
 					uiPopup.line1.Text = chapter.chapterName;
 					uiPopup.line2.Text = "Unlocked!";

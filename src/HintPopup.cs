@@ -49,12 +49,12 @@ public class HintPopup : MonoBehaviour {
 			return;
 		}
 		
-		float showTime = Time.realtimeSinceStartup - m_showTime;
+		float timeShown = Time.realtimeSinceStartup - m_showTime;
 		
 		if(IsOnScreen()) {
 			// Once shown, the bubble stays at least showTimeMin seconds and is hidden after
 			// showTimeMax or when off screen past the minimum.
-			if(!m_shown || showTime < showTimeMax) {
+			if(!m_shown || timeShown < showTimeMax) {
 				if(!m_shown) {
 					m_hintBubbleInstance = TransformUtils.Instantiate(hintBubble, transform) as UIHintBubble;
 					m_hintBubbleInstance.HintTitle = hintTitle;
@@ -69,7 +69,7 @@ public class HintPopup : MonoBehaviour {
 		}
 		
 		if(m_hintBubbleInstance) {
-			if(showTime > showTimeMin) {
+			if(timeShown > showTimeMin) {
 				m_hintBubbleInstance.Hide();
 				m_hiding = true;
 			}

@@ -100,10 +100,10 @@ public class IntroTapIndicator : MonoBehaviour
 	/// </summary>
 	protected virtual void OnDrawGizmosSelected()
 	{
-		OrbitTarget c = GizmoUtils.SnapToClosestOrbitCenter( this.transform, this.orbitTarget, this.connectionRadius, false );
-		if ( c != this.orbitTarget )
+		OrbitTarget closest = GizmoUtils.SnapToClosestOrbitCenter( this.transform, this.orbitTarget, this.connectionRadius, false );
+		if ( closest != this.orbitTarget )
 		{
-			this.orbitTarget = c;
+			this.orbitTarget = closest;
 			GizmoUtils.MarkDirty( this );
 		}
 	}

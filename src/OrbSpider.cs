@@ -200,14 +200,14 @@ public class OrbSpider : Actor
 		}
 	}
 
-	private float MoveAlongSpiderWeb(float moveSpeedMax)
+	private float MoveAlongSpiderWeb(float speedMax)
 	{
-		m_spiderWebTravelSpeed = Mathf.Min(moveSpeedMax, m_spiderWebTravelSpeed + acceleration * Time.fixedDeltaTime);
+		m_spiderWebTravelSpeed = Mathf.Min(speedMax, m_spiderWebTravelSpeed + acceleration * Time.fixedDeltaTime);
 		// The distance is clamped to the web length, so frac reaches exactly 1f and the == 1f
 		// checks in callers can end the trip.
 		m_spiderWebTravelDistance = Mathf.Min(m_spiderWeb.TotalLineLength, m_spiderWebTravelDistance + m_spiderWebTravelSpeed * Time.fixedDeltaTime);
 		float frac = m_spiderWebTravelDistance / m_spiderWeb.TotalLineLength;
-		Vector3 forward = transform.right;
+		Vector3 previousRight = transform.right;
 		Vector3 position;
 		Quaternion rotation;
 		m_spiderWeb.GetPositionAndRotationForProgress(frac, m_spiderWebTravelDirection, out position, out rotation);
@@ -224,7 +224,7 @@ public class OrbSpider : Actor
 		// The angle turned this step, signed by which side the old right vector falls on, drives
 		// the roll. A change of turningRollHeadingChangeMax degrees or more gives full
 		// turningRollMax.
-		float deltaRot = Quaternion.Angle(rotation, transform.rotation) * -Mathf.Sign(Vector3.Dot(transform.forward, forward));
+		float deltaRot = Quaternion.Angle(rotation, transform.rotation) * -Mathf.Sign(Vector3.Dot(transform.forward, previousRight));
 		m_turnRollAngleTarget = turningRollMax * Mathf.Clamp(deltaRot / turningRollHeadingChangeMax, -1f, 1f);
 
 		if ( frac == 1f )

@@ -122,19 +122,19 @@ public class Passenger : MonoBehaviour {
 			}
 			
 			float distanceFromCenter = (orbitTarget.transform.position - transform.position).magnitude;
-			float distanceFromOrigin = distanceFromCenter - orbitTarget.distance;
-			if(distanceFromOrigin < snapDistance) {
-				snapDistance = distanceFromOrigin;
+			float distanceFromOrbit = distanceFromCenter - orbitTarget.distance;
+			if(distanceFromOrbit < snapDistance) {
+				snapDistance = distanceFromOrbit;
 				closestTarget = orbitTarget;
 			}		
 		}
 		
 		if(closestTarget) {
-			Vector3 location = transform.position - closestTarget.transform.position;
-			location.y = 0;
-			location.Normalize();
+			Vector3 direction = transform.position - closestTarget.transform.position;
+			direction.y = 0;
+			direction.Normalize();
 	
-			transform.position = closestTarget.transform.position + location * (closestTarget.distance + orbitOffsetDistance);
+			transform.position = closestTarget.transform.position + direction * (closestTarget.distance + orbitOffsetDistance);
 		}
 		else {
 			Vector3 position = transform.position;

@@ -22,10 +22,10 @@ public class PickupSpawner : MonoBehaviour
 		// Editor-only. Retargets to the nearest orbit target within 10 units and picks a new
 		// random yaw offset only when the target changes, so the offset stays stable between
 		// redraws.
-		OrbitTarget c = GizmoUtils.FindClosestOrbitTarget( transform, GizmoSnapDistance, true, true );
-		if ( c != orbitTarget )
+		OrbitTarget closest = GizmoUtils.FindClosestOrbitTarget( transform, GizmoSnapDistance, true, true );
+		if ( closest != orbitTarget )
 		{
-			orbitTarget = c;
+			orbitTarget = closest;
 			randomAlignmentOffset = Random.Range( -this.randomAlignmentOffsetMax, this.randomAlignmentOffsetMax );
 		}
 		
@@ -33,12 +33,12 @@ public class PickupSpawner : MonoBehaviour
 		{
 			{
                 // Faces the spawner toward the target's center, then yaws it by the offset.
-                Quaternion target = Quaternion.LookRotation((c.transform.position - transform.position).normalized);
-				target *= Quaternion.AngleAxis( randomAlignmentOffset, Vector3.up ); //allow variation
+                Quaternion targetRotation = Quaternion.LookRotation((closest.transform.position - transform.position).normalized);
+				targetRotation *= Quaternion.AngleAxis( randomAlignmentOffset, Vector3.up ); //allow variation
 				
 				// Assigns only on change to avoid dirtying the transform every redraw.
-				if ( transform.rotation != target )
-					transform.rotation = target;
+				if ( transform.rotation != targetRotation )
+					transform.rotation = targetRotation;
 			}
 		}
 	}

@@ -37,9 +37,9 @@ public class PuzzleIntroCamera : MonoBehaviour
 		PuzzleGoal goal = FindObjectOfType( typeof(PuzzleGoal) ) as PuzzleGoal;
 		if ( goal )
 		{
-			Vector3 pivotPos = goal.transform.position;
-			pivotPos.y = height;
-			transform.position = pivotPos;
+			Vector3 startPos = goal.transform.position;
+			startPos.y = height;
+			transform.position = startPos;
 		}
 		
 		Vector3 offset = new Vector3( 0.0f, height, 0.0f );
@@ -65,13 +65,13 @@ public class PuzzleIntroCamera : MonoBehaviour
         
         float pathLength = iTween.PathLength( m_waypoints );
         // World units per second needed to cover the path in moveTime.
-        float ms = pathLength / moveTime;
+        float moveSpeed = pathLength / moveTime;
         
         m_ratio = 0.0f;
         m_ratioSpeed = 0.0f;
         // Speed as a fraction of the path per second, which reduces to 1 / moveTime; e.g. moveTime
         // 4 gives 0.25.
-        m_ratioSpeedMax = ms / pathLength;
+        m_ratioSpeedMax = moveSpeed / pathLength;
         // Reaches full speed after accelerationTime seconds; e.g. 0.25 / 1 = 0.25 per second
         // squared.
         m_ratioAcceleration = m_ratioSpeedMax / accelerationTime;

@@ -38,12 +38,12 @@ public class ShipFollowCamera : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Raises the follow speed toward boostFollowSpeed by speed (1 is the full boost), falling back
+	/// Raises the follow speed toward boostFollowSpeed by boost (1 is the full boost), falling back
 	/// to followSpeed over boostTime seconds of game time.
 	/// </summary>
-	public void BoostSpeed(float speed)
+	public void BoostSpeed(float boost)
 	{
-		m_boost = speed;
+		m_boost = boost;
 	}
 	
 	/// <summary>

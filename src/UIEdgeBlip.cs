@@ -26,16 +26,16 @@ public class UIEdgeBlip : MonoBehaviour
 			return;
 		}
 		
-		Vector3 waypointPosition = Camera.main.WorldToScreenPoint(transform.position);
+		Vector3 screenPosition = Camera.main.WorldToScreenPoint(transform.position);
 		// Behind the camera the projection is mirrored; flipping both axes sends the blip to the
 		// opposite edge.
-		if (waypointPosition.z < 0)
+		if (screenPosition.z < 0)
 		{
-			waypointPosition.x = Screen.width - waypointPosition.x;
-			waypointPosition.y = Screen.height - waypointPosition.y;	
+			screenPosition.x = Screen.width - screenPosition.x;
+			screenPosition.y = Screen.height - screenPosition.y;	
 		}
 		
-		Vector3 indicatorPosition = waypointPosition;
+		Vector3 indicatorPosition = screenPosition;
 		Vector3 offsetPosition = new Vector3(0, m_offScreenIndicatorInstance.transform.localPosition.y, 0);
 		
 		// Clamp position on screen

@@ -62,7 +62,7 @@ public class UIPauseScreen : CameraViewport
 	private Animation m_dragSignpostAnimation;
 	private string m_dragSignpostAnimName;
 	
-	private int m_primaryFingerIndex;
+	private int m_primaryFingerId;
 	
 	public bool ButtonsShown
 	{
@@ -442,9 +442,9 @@ public class UIPauseScreen : CameraViewport
 				var touch = Input.GetTouch(0);
 				// When the first touch becomes a different finger, the drag origin is reset so the
 				// camera does not jump.
-				if (touch.fingerId != m_primaryFingerIndex)
+				if (touch.fingerId != m_primaryFingerId)
 				{
-					m_primaryFingerIndex = touch.fingerId;
+					m_primaryFingerId = touch.fingerId;
 					
 					if (m_dragging)
 					{
