@@ -23,16 +23,16 @@ public class TelemetryManager : MonoBehaviour
     /// </summary>
     const int           maxSessionLog       = 64;
 
-    const float         m_resendTimeOutMultiplier = 1.5f;   
-    const float         m_noWiFiRetryTime         = 60;     // how ofter tu check the wifi, if not avsilable
-    const float         m_waitDataTime            = 40;
+    const float         resendTimeOutMultiplier   = 1.5f;   
+    const float         noWiFiRetryTime           = 60;     // how ofter tu check the wifi, if not avsilable
+    const float         waitDataTime              = 40;
     
-    const float         m_resendTimeOutInitial    = 15f;
+    const float         resendTimeOutInitial      = 15f;
     /// <summary>
     /// Grows by 1.5 on each failure without a cap: 15, 22.5, 33.75 seconds and so on; a success
     /// sets it back to 15.
     /// </summary>
-    float   m_resendTimeOut             = m_resendTimeOutInitial;      //  idle between requests
+    float   m_resendTimeOut             = resendTimeOutInitial;        //  idle between requests
     
     bool    m_call  = true;                             // if server send as DeCallAgain we break own actio
 
@@ -66,7 +66,7 @@ public class TelemetryManager : MonoBehaviour
         {
             // Waits until the device reports local area network access, checking every 60 seconds.
             while (iPhoneSettings.internetReachability != iPhoneNetworkReachability.ReachableViaLocalAreaNetwork) 
-                yield return new WaitForSeconds(m_noWiFiRetryTime);
+                yield return new WaitForSeconds(noWiFiRetryTime);
             if (m_sessions.Count > 0)
             {
                 // Peek, not Dequeue, so a failed upload leaves the session at the front for the
@@ -101,17 +101,17 @@ public class TelemetryManager : MonoBehaviour
                     // Any response without a transport error counts as delivered, including a
                     // "don't call again" one.
                     m_sessions.Dequeue();               // delete just send message
-                    m_resendTimeOut = m_resendTimeOutInitial;
+                    m_resendTimeOut = resendTimeOutInitial;
                 }
                 else
                 {
                     yield return new WaitForSeconds(m_resendTimeOut);               // wait and try again 
-                    m_resendTimeOut *= m_resendTimeOutMultiplier;
+                    m_resendTimeOut *= resendTimeOutMultiplier;
                 }
             }
             else
             {
-                yield return new WaitForSeconds(m_waitDataTime);
+                yield return new WaitForSeconds(waitDataTime);
             }
         }
     }
