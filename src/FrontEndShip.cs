@@ -303,7 +303,7 @@ public class FrontEndShip : MonoBehaviour
 			float orbitAngleOffset = Mathf.Asin(orbitDistance / orbitStartDistance);
 			
 			Vector3 orbitPosition = Quaternion.AngleAxis(orbitAngleOffset *
-				-m_orbitDirection * 57.29578f, orbitTransform.forward) * orbitStartWorld;
+				-m_orbitDirection * Mathf.Rad2Deg, orbitTransform.forward) * orbitStartWorld;
 			Vector3 worldDestination = orbitPosition - orbitStartWorld;
 			
 			// Transition to the first position

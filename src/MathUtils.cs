@@ -1,15 +1,17 @@
+using UnityEngine;
+
 public class MathUtils
 {
-  public const float PI2 = 6.2831855f;
+  public const float PI2 = 2f * Mathf.PI;
 
   /// <summary>
   /// Wraps the angle into [-π, π]. For example, 4 becomes about -2.28.
   /// </summary>
   public static float NormalizeAngle(float angle)
   {
-    while (angle > 3.1415927f)
+    while (angle > Mathf.PI)
       angle -= PI2;
-    while (angle < -3.1415927f)
+    while (angle < -Mathf.PI)
       angle += PI2;
     return angle;
   }
