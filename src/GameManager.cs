@@ -198,7 +198,7 @@ public class GameManager : MonoBehaviour
 		
 		ShowPauseScreen(description, false, false);
 		// Assumes a pause screen exists; without pauseScreenPrefab this dereferences null.
-		UILevelRating uiLevelRating = TransformUtils.Instantiate(levelRatingPrefab, m_pauseScreen.transform) as UILevelRating;
+		UILevelRating uiLevelRating = TransformUtils.Instantiate(levelRatingPrefab, m_pauseScreen.transform);
 		uiLevelRating.Setup(m_levelTime, rating, oldRating);
 		
 		// Can be zero or negative on a worse replay; only a positive gain schedules the unlock

@@ -56,7 +56,7 @@ public class HintPopup : MonoBehaviour {
 			// showTimeMax or when off screen past the minimum.
 			if(!m_shown || timeShown < showTimeMax) {
 				if(!m_shown) {
-					m_hintBubbleInstance = TransformUtils.Instantiate(hintBubble, transform) as UIHintBubble;
+					m_hintBubbleInstance = TransformUtils.Instantiate(hintBubble, transform);
 					m_hintBubbleInstance.HintTitle = hintTitle;
 					m_hintBubbleInstance.HintTexture = hintTexture;
 					m_hintBubbleInstance.followTarget = followTarget;

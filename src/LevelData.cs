@@ -53,8 +53,7 @@ public class LevelData
     }
 
     public string GetTimeString() {
-        var time = GetTime();
-        return StringFormatUtils.FormatTime(time);
+        return StringFormatUtils.FormatTime(GetTime());
     }
 
     public int GetRating() {

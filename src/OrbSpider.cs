@@ -487,7 +487,6 @@ public class OrbSpider : Actor
 		// Lerp by Time.deltaTime times turnRollFilter eases the roll toward its target at a rate tied
 		// to frame time and not a fixed fraction.
 		m_turnRollAngle = Mathf.Lerp(m_turnRollAngle, m_turnRollAngleTarget, Time.deltaTime * turnRollFilter);
-		float frame = m_turnRollAngle;
-		modelTransform.localRotation = Quaternion.AngleAxis(frame, Vector3.forward);
+		modelTransform.localRotation = Quaternion.AngleAxis(m_turnRollAngle, Vector3.forward);
 	}
 }
