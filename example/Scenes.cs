@@ -163,7 +163,7 @@ public static partial class Scenes
 	}
 
 	/// <summary>One game mode with three chapters, the hints, ship models, hats and keys; every
-	/// scene a job needs is a level of it.</summary>
+	/// level scene but services1 is a level of it.</summary>
 	public static GameData Data
 	{
 		get

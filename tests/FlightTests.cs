@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The flight jobs played from the start: orbits, worm holes, hazards and pickups.</summary>
+/// <summary>Flight played from the start: orbits, worm holes, hazards and pickups.</summary>
 public class FlightTests
 {
 	static bool Orbiting(string planet)
