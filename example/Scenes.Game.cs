@@ -395,7 +395,7 @@ public static partial class Scenes
 		GameObject managerObject = Obj("RescueManager");
 		RescueManager rescue = managerObject.AddComponent<RescueManager>();
 		rescue.counter = Counter(level);
-		rescue.levelCompleteSounds = new[] { new AudioClip { name = "LevelComplete" } };
+		rescue.levelCompleteSounds = LevelCompleteSounds;
 		for (int i = 0; i < bunnies.Length; i++) Bunny("Bunny" + (i + 1), bunnies[i]);
 		level.ship = PlayerShip(new Vector3(0, 0, -12));
 

@@ -4,7 +4,7 @@ using UnityEngine;
 public static partial class Scenes
 {
 	/// <summary>A point on a planet's orbit, at an angle in degrees from +X towards +Z.</summary>
-	static Vector3 OnOrbit(OrbitTarget planet, float angle)
+	static Vector3 OrbitPoint(OrbitTarget planet, float angle)
 	{
 		float a = angle * Mathf.Deg2Rad;
 		return planet.transform.position + new Vector3(Mathf.Cos(a), 0, Mathf.Sin(a)) * planet.distance;
@@ -32,11 +32,11 @@ public static partial class Scenes
 		gobble.levelCompleteSounds = LevelCompleteSounds;
 		OrbitTarget planet1 = Planet(level, "Planet1", Vector3.zero, 4);
 		OrbitTarget planet2 = Planet(level, "Planet2", new Vector3(15, 0, 10), 4);
-		ModePickup("Collectable1", Pickup.Type.Collectable, OnOrbit(planet1, 0));
-		ModePickup("Collectable2", Pickup.Type.Collectable, OnOrbit(planet1, 180));
-		ModePickup("Collectable3", Pickup.Type.Collectable, OnOrbit(planet2, 0));
-		ModePickup("Cash", Pickup.Type.Cash, OnOrbit(planet1, 90));
-		PickupSpawner spawner = Obj("CollectableSpawner", null, OnOrbit(planet2, 180)).AddComponent<PickupSpawner>();
+		ModePickup("Collectable1", Pickup.Type.Collectable, OrbitPoint(planet1, 0));
+		ModePickup("Collectable2", Pickup.Type.Collectable, OrbitPoint(planet1, 180));
+		ModePickup("Collectable3", Pickup.Type.Collectable, OrbitPoint(planet2, 0));
+		ModePickup("Cash", Pickup.Type.Cash, OrbitPoint(planet1, 90));
+		PickupSpawner spawner = Obj("CollectableSpawner", null, OrbitPoint(planet2, 180)).AddComponent<PickupSpawner>();
 		spawner.prefab = Once("collectable", () => ModePickup("Collectable", Pickup.Type.Collectable, Vector3.zero));
 		level.ship = PlayerShip(new Vector3(0, 0, -12));
 		level.ship.cargoPrefab = ShipPassengerPrefab;
@@ -159,9 +159,9 @@ public static partial class Scenes
 		Obj("TimeTrialManager").AddComponent<TimeTrialManager>();
 		OrbitTarget planet1 = Planet(level, "Planet1", Vector3.zero, 4);
 		OrbitTarget planet2 = Planet(level, "Planet2", new Vector3(15, 0, 10), 4);
-		ModePickup("Cash1", Pickup.Type.Cash, OnOrbit(planet1, 90)).GetComponent<Pickup>().amount = 10;
-		ModePickup("Cash2", Pickup.Type.Cash, OnOrbit(planet2, 0)).GetComponent<Pickup>().amount = 10;
-		ModePickup("Cash3", Pickup.Type.Cash, OnOrbit(planet2, 180)).GetComponent<Pickup>().amount = 10;
+		ModePickup("Cash1", Pickup.Type.Cash, OrbitPoint(planet1, 90)).GetComponent<Pickup>().amount = 10;
+		ModePickup("Cash2", Pickup.Type.Cash, OrbitPoint(planet2, 0)).GetComponent<Pickup>().amount = 10;
+		ModePickup("Cash3", Pickup.Type.Cash, OrbitPoint(planet2, 180)).GetComponent<Pickup>().amount = 10;
 		level.ship = PlayerShip(new Vector3(0, 0, -12));
 	}
 }

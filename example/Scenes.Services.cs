@@ -120,7 +120,7 @@ public static partial class Scenes
 		level.gameManager.data = ServicesData;
 		GobbleManager gobble = Obj("GobbleManager").AddComponent<GobbleManager>();
 		gobble.counter = Counter(level);
-		gobble.levelCompleteSounds = new[] { new AudioClip { name = "LevelComplete" } };
+		gobble.levelCompleteSounds = LevelCompleteSounds;
 		Planet(level, "Planet1", Vector3.zero, 4);
 		Planet(level, "Planet2", new Vector3(16, 0, 0), 4);
 		ServicePickup("Collectable1", new Vector3(-4, 0, 0), Pickup.Type.Collectable, 1, "");

@@ -178,7 +178,8 @@ public class PiecesTests
 	public void TheBoostZoneFadesInWhileTheShipIsWithinItsAngleOfTheZone(float boostAngle)
 	{
 		Host host = Play.Start("tutorial1");
-		Find("BoostZoneCCW").GetComponent<IntroBoostZoneIndicator>().boostAngle = boostAngle;
+		IntroBoostZoneIndicator zone = Find("BoostZoneCCW").GetComponent<IntroBoostZoneIndicator>();
+		zone.boostAngle = boostAngle;
 		Animation fade = Find("BoostZoneCCW").animation;
 		Assert.True(Play.Until(host, () => Orbiting("Planet1"), 2));
 		bool shown = false;
@@ -193,7 +194,7 @@ public class PiecesTests
 				changes++;
 			}
 			float angle = OrbitAngle(Ship.Instance.transform.position);
-			Assert.Equal(Mathf.Abs(Mathf.DeltaAngle(angle, boostAngle)) < 30, shown);
+			Assert.Equal(Mathf.Abs(Mathf.DeltaAngle(angle, boostAngle)) < zone.boostAngleThreshold, shown);
 			Assert.Null(Find("BoostZoneCWArc"));
 		}
 		Assert.True(changes >= 3);

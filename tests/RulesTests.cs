@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the flight jobs rest on: ratings, orbit exits and queues, passenger
+/// <summary>The rules flight rests on: ratings, orbit exits and queues, passenger
 /// capacity, rescue failure and completion, and failure counting.</summary>
 public class RulesTests
 {
@@ -34,8 +34,9 @@ public class RulesTests
 		Assert.Equal(queued, ship.InOrbit);
 		Assert.True(Play.Until(host, () => !ship.InOrbit, 3));
 		Vector3 from = Host.Find("Planet1").transform.position, to = Host.Find("Planet2").transform.position, at = ship.transform.position;
+		float radius = Host.Find("Planet2").GetComponent<OrbitTarget>().distance;
 		// How far the way to the near side of Planet2's orbit turns inward from the orbit's tangent.
-		float inward = Vector3.Angle(at - from, to - at) - 90 - Mathf.Asin(4 / (to - at).magnitude) * Mathf.Rad2Deg;
+		float inward = Vector3.Angle(at - from, to - at) - 90 - Mathf.Asin(radius / (to - at).magnitude) * Mathf.Rad2Deg;
 		Assert.True(inward <= (queued ? ship.minAutoOrbitExitAngle : ship.minSafeOrbitExitAngle), inward.ToString());
 	}
 

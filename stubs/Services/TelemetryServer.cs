@@ -69,15 +69,15 @@ public class TelemetryServer : IDisposable
 
 		// "GET http://telemetry.example/rbtelemetry?u=...&t=... HTTP/1.1", or a bare path.
 		string target = requestLine.Split(' ')[1];
-		int query = target.IndexOf('?');
+		int queryStart = target.IndexOf('?');
 		Dictionary<string, string> upload = new Dictionary<string, string>();
-		if (query >= 0)
-			foreach (string pair in target.Substring(query + 1).Split('&'))
+		if (queryStart >= 0)
+			foreach (string pair in target.Substring(queryStart + 1).Split('&'))
 			{
 				string[] kv = pair.Split(new[] { '=' }, 2);
 				upload[WebUtility.UrlDecode(kv[0])] = kv.Length > 1 ? WebUtility.UrlDecode(kv[1]) : "";
 			}
-		upload["path"] = query >= 0 ? target.Substring(0, query) : target;
+		upload["path"] = queryStart >= 0 ? target.Substring(0, queryStart) : target;
 		lock (m_uploads) m_uploads.Add(upload);
 		if (OnUpload != null) OnUpload(upload);
 

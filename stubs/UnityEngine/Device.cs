@@ -117,11 +117,11 @@ namespace UnityEngine
 			return s_ids.Count - 1;
 		}
 
-		static string Directory(string setting, string folder)
+		static string AppDirectory(string setting, string folder)
 		{
 			string dir = Environment.GetEnvironmentVariable(setting);
 			if (string.IsNullOrEmpty(dir)) dir = Path.Combine(Path.GetTempPath(), "app", folder);
-			System.IO.Directory.CreateDirectory(dir);
+			Directory.CreateDirectory(dir);
 			return dir;
 		}
 
@@ -139,8 +139,8 @@ namespace UnityEngine
 			if (s_handles[(int)obj] != "activity") return IntPtr.Zero;
 			switch (s_ids[methodID])
 			{
-				case "getActivityFilesDir": return Handle(Directory("APP_FILES_DIR", "files"));
-				case "getActivityCacheDir": return Handle(Directory("APP_CACHE_DIR", "cache"));
+				case "getActivityFilesDir": return Handle(AppDirectory("APP_FILES_DIR", "files"));
+				case "getActivityCacheDir": return Handle(AppDirectory("APP_CACHE_DIR", "cache"));
 				default: return IntPtr.Zero;
 			}
 		}
