@@ -33,10 +33,10 @@ public class RulesTests
 		Assert.Equal(queued, ship.NextOrbitTarget != null);
 		Assert.Equal(queued, ship.InOrbit);
 		Assert.True(Play.Until(host, () => !ship.InOrbit, 3));
-		Vector3 from = Host.Find("Planet1").transform.position, to = Host.Find("Planet2").transform.position, at = ship.transform.position;
-		float radius = Host.Find("Planet2").GetComponent<OrbitTarget>().distance;
+		OrbitTarget planet2 = Host.Find("Planet2").GetComponent<OrbitTarget>();
+		Vector3 from = Host.Find("Planet1").transform.position, to = planet2.transform.position, at = ship.transform.position;
 		// How far the way to the near side of Planet2's orbit turns inward from the orbit's tangent.
-		float inward = Vector3.Angle(at - from, to - at) - 90 - Mathf.Asin(radius / (to - at).magnitude) * Mathf.Rad2Deg;
+		float inward = Vector3.Angle(at - from, to - at) - 90 - Mathf.Asin(planet2.distance / (to - at).magnitude) * Mathf.Rad2Deg;
 		Assert.True(inward <= (queued ? ship.minAutoOrbitExitAngle : ship.minSafeOrbitExitAngle), inward.ToString());
 	}
 
